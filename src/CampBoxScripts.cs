@@ -16,12 +16,12 @@ public class CampBoxScripts : MonoBehaviour {
 
     public void OnClickGetGift()
     {
-		// Coordinates go to the server as ints, and the waiting screen stays up until a reply ends
-		// it.
+		// Coordinates go to the server as strings, as GetGameData sends every value, and the waiting
+		// screen stays up until a reply ends it.
 		Hashtable table = new Hashtable ();
 		table.Clear();
-		table.Add("x", posx);
-		table.Add("y", posy);
+		table.Add("x", posx.ToString());
+		table.Add("y", posy.ToString());
 		Singleton<GsGameNet>.Instance.GetGameData("getholdmapgift", table);
         Singleton<UIManager>.Instance.StartWaiting();
     }

@@ -110,7 +110,7 @@ public class CityPanelScript : GsUIForm
         {
             text.text = "0";
         }
-        if (json.Contains("diamond"))
+        if (json.ContainsKey("diamond"))
         {
             Singleton<GsGameData>.Instance.player.diamond = (int)json["diamond"];
             Messenger.Broadcast("diamondNum");
@@ -231,7 +231,7 @@ public class CityPanelScript : GsUIForm
         {
             text.text = "0";
         }
-        if (json.Contains("diamond"))
+        if (json.ContainsKey("diamond"))
         {
             Singleton<GsGameData>.Instance.player.diamond = (int)json["diamond"];
             Messenger.Broadcast("diamondNum");
@@ -330,12 +330,12 @@ public class CityPanelScript : GsUIForm
         // Dictionary.Add throws if the id is already held, so a duplicate reply would stop this
         // handler before the balances update.
         Singleton<GsGameData>.Instance.propArmData.Add(info.id, info);
-        if (json.Contains("diamond"))
+        if (json.ContainsKey("diamond"))
         {
             Singleton<GsGameData>.Instance.player.diamond = (int)json["diamond"];
             Messenger.Broadcast("diamondNum");
         }
-        if (json.Contains("gold"))
+        if (json.ContainsKey("gold"))
         {
             Singleton<GsGameData>.Instance.player.gold = (int)json["gold"];
             Messenger.Broadcast("glodNum");
@@ -401,12 +401,12 @@ public class CityPanelScript : GsUIForm
 
         // Ship ids are added to a plain collection with no duplicate check.
         Singleton<GsGameData>.Instance.propBoatData.Add(id);
-        if (json.Contains("diamond"))
+        if (json.ContainsKey("diamond"))
         {
             Singleton<GsGameData>.Instance.player.diamond = (int)json["diamond"];
             Messenger.Broadcast("diamondNum");
         }
-        if (json.Contains("gold"))
+        if (json.ContainsKey("gold"))
         {
             Singleton<GsGameData>.Instance.player.gold = (int)json["gold"];
             Messenger.Broadcast("glodNum");

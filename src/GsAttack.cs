@@ -513,11 +513,11 @@ public class GsAttack : Singleton<GsAttack>
             // Third field "1" goes to NavalCamp; any other value goes to PirateCamp.
             if(str2[2] == "1")
             {
-                Singleton<GsGameData>.Instance.NavalCamp.Add(str2[0] + "_" + str2[1]);
+                Singleton<GsGameData>.Instance.NavalCamp.Add(str2[0] + "," + str2[1]);
             }
             else
             {
-                Singleton<GsGameData>.Instance.PirateCamp.Add(str2[0] + "_" + str2[1]);
+                Singleton<GsGameData>.Instance.PirateCamp.Add(str2[0] + "," + str2[1]);
             }
         }
         // Invoke uses scaled time, and the scale was just set to 1, so the result screen appears

@@ -115,6 +115,9 @@ public static class GameStart
             createBoat.BottomCanvas = bottom.transform;
             createBoat.btn_AkeyToEat = Child(canvas, "btn_AkeyToEat").AddComponent<Button>();
             createBoat.btn_AkeyToEat.onClick.AddListener(createBoat.quickEat);
+            GameObject arrow = Child(canvas, "Arrow");
+            arrow.SetActive(false);
+            Root("Sea").AddComponent<DestroyGameObject>().arrow = arrow.transform;
             CreatBoat creatBoat = bottom.AddComponent<CreatBoat>();
             creatBoat.Boat = boat;
             Child(bottom, "btn_expand").AddComponent<Button>().onClick.AddListener(creatBoat.OnClickExpand);
@@ -133,6 +136,12 @@ public static class GameStart
             GsHome home = canvas.AddComponent<GsHome>();
             home.goHomeLand = Child(canvas, "Homeland").AddComponent<Homeland>();
             Child(canvas, "Homeland/homeInfo").SetActive(false);
+            // The card's parts that HomeInfoInit switches on (owned or locked, the use buttons, the
+            // cooldown) are hidden in the prefab.
+            foreach (string part in new[] { "goOpen", "goNotActivated", "goProgress", "tUpLevel", "btnFoster", "btnUseGirl", "btnFoster1", "btnEat", "teTime" })
+            {
+                Child(canvas, "Homeland/homeInfo/" + part).SetActive(false);
+            }
             Child(canvas, "Homeland/homeInfo").AddComponent<homeInfo>();
         });
     }
@@ -177,7 +186,13 @@ public static class GameStart
     {
         Form<ExchangeMoney>("Prefabs/UIForms/ExchangeMoney", "ExchangeMoney", form =>
             Child(form.gameObject, "btn_exchange").AddComponent<Button>().onClick.AddListener(form.OnClickExchange));
-        Form<SystemSettings>("Prefabs/UIForms/SystemSettings", "SystemSettings", null);
+        Form<SystemSettings>("Prefabs/UIForms/SystemSettings", "SystemSettings", form =>
+        {
+            form.tog_Music = Child(form.gameObject, "tog_Music").AddComponent<Toggle>();
+            form.tog_Sound = Child(form.gameObject, "tog_Sound").AddComponent<Toggle>();
+            form.tog_Music.isOn = true;
+            form.tog_Sound.isOn = true;
+        });
         Form<CityPanelScript>("Prefabs/UIForms/CityPanel/CityPanel", "CityPanel", null);
         Form<RankingEditionPanel>("Prefabs/UIForms/RankingEditionPanel", "RankingEditionPanel", null);
         Form<FlagPanelScript>("Prefabs/UIForms/FlagPanel/SelectFlagPanel", "SelectFlagPanel", form =>
@@ -193,6 +208,13 @@ public static class GameStart
             }
         });
         Form<Loading>("Prefabs/UIForms/Loading", "Loading", null);
+        // OnClickItem reads the boat type from the button name "xxx_N": 1 navy, 2 pirates, 0 private ships.
+        Form<SearchPanel>("Prefabs/UIForms/SearchPanel", "SearchPanel", form =>
+        {
+            form.btn_navy = Child(form.gameObject, "btn_1").AddComponent<Button>();
+            form.btn_seaPoacher = Child(form.gameObject, "btn_2").AddComponent<Button>();
+            form.btn_Privateer = Child(form.gameObject, "btn_0").AddComponent<Button>();
+        });
     }
 
     static void Form<T>(string path, string name, Action<T> setup) where T : Component

@@ -41,6 +41,9 @@ public class Game : IDisposable
     /// <summary>What the screen printed so far (texts, tips, logs).</summary>
     public string Screen { get { return screen.ToString(); } }
 
+    /// <summary>A nickname no other test has taken (the server refuses a name in use).</summary>
+    public static string NewNickname() { return "Cap" + Guid.NewGuid().ToString("N").Substring(0, 5); }
+
     public static string NewUser() { return "tester" + (++users) + "_" + Guid.NewGuid().ToString("N").Substring(0, 6); }
 
     public void Until(Func<bool> done, float seconds = 20)
@@ -66,14 +69,14 @@ public class Game : IDisposable
     }
 
     /// <summary>Logs a new editor player in, creates the nickname and waits for the main page.</summary>
-    public string ToMain(string nickname = "Ahoy")
+    public string ToMain(string nickname = null)
     {
         ToLogin();
         string user = NewUser();
         Do("type UICanvas/txt_username " + user);
         Do("send UICanvas onBtnClick");
         Until(() => InScene("GsCreatePlayer"));
-        Do("type UICanvas/input " + nickname);
+        Do("type UICanvas/input " + (nickname ?? NewNickname()));
         Do("click UICanvas/btn_ok");
         Until(() => InScene("GsMain"));
         Frames(2);

@@ -557,7 +557,7 @@ namespace GameServer
                 var a = NewAccount("seed" + (n + 1), "123456");
                 a.Nickname = s.Name; a.Integral = s.Integral; a.PosX = s.X; a.PosY = s.Y; a.Gold = s.Gold;
                 a.Face = s.Navy ? navyFlag : pirateFlag;
-                a.GuideIds = "";
+                a.GuideIds = string.Concat(Rows("Guide").Select(r => RI(r, "ID") + ","));
                 var soldiers = new List<Soldier>(a.Soldiers);
                 for (int i = 0; i < 2 + n % 3 && arms.Count > 0; i++)
                 {

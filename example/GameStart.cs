@@ -194,7 +194,21 @@ public static class GameStart
             form.tog_Sound.isOn = true;
         });
         Form<CityPanelScript>("Prefabs/UIForms/CityPanel/CityPanel", "CityPanel", null);
-        Form<RankingEditionPanel>("Prefabs/UIForms/RankingEditionPanel", "RankingEditionPanel", null);
+        Form<RankingEditionPanel>("Prefabs/UIForms/RankingEditionPanel", "RankingEditionPanel", form =>
+        {
+            form.btnNavy = Child(form.gameObject, "btnNavy").AddComponent<Button>();
+            form.btnNavy.onClick.AddListener(form.OnClickNavy);
+            form.btnPirates = Child(form.gameObject, "btnPirates").AddComponent<Button>();
+            form.btnPirates.onClick.AddListener(form.OnClickPirates);
+            // The row template: its rank number, no-rank mark and backgrounds start hidden; InitInfo shows them.
+            GameObject row = Child(form.gameObject, "prefabs");
+            row.SetActive(false);
+            form.prefabs = row.AddComponent<RankingEditioninfo>();
+            foreach (string part in new[] { "teRanking", "text_rangk", "goYellow", "goRed" })
+            {
+                Child(row, part).SetActive(false);
+            }
+        });
         Form<FlagPanelScript>("Prefabs/UIForms/FlagPanel/SelectFlagPanel", "SelectFlagPanel", form =>
         {
             ToggleGroup group = form.gameObject.AddComponent<ToggleGroup>();

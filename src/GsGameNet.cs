@@ -742,12 +742,14 @@ public class GsGameNet : Singleton<GsGameNet>
         {
             _strbuild.Append(head + "=" + table[head] + "&");
         }
+        // The post data: the same fields, without the key.
+        _strBuilder.Remove(0, _strBuilder.Length).Append(_strbuild);
         _strbuild.Append(API_KEY);
 
         string sign = MD5(_strbuild.ToString().Trim());
         _strBuilder.Append("&sign=" + sign);
 
-        OpenReadWithHttps(Singleton<GsGameData>.Instance.postUrl, _strBuilder.ToString(), "utf-8");
+        OpenReadWithHttps(Singleton<GsGameData>.Instance.postUrl + action, _strBuilder.ToString(), "utf-8");
 
     }
 

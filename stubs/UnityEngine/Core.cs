@@ -183,9 +183,21 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public Rigidbody2D attachedRigidbody => GetComponent<Rigidbody2D>();
+        internal Vector2 Centre => (Vector2)transform.position + new Vector2(offset.x * transform.lossyScale.x, offset.y * transform.lossyScale.y);
+        public virtual bool OverlapPoint(Vector2 point) => false;
     }
-    public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; }
-    public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size { get; set; } = Vector2.one;
+        public override bool OverlapPoint(Vector2 p) =>
+            Mathf.Abs(p.x - Centre.x) <= Mathf.Abs(size.x * transform.lossyScale.x) / 2 && Mathf.Abs(p.y - Centre.y) <= Mathf.Abs(size.y * transform.lossyScale.y) / 2;
+    }
+    public class CircleCollider2D : Collider2D
+    {
+        public float radius { get; set; } = 0.5f;
+        public override bool OverlapPoint(Vector2 p) =>
+            (p - Centre).magnitude <= radius * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y));
+    }
     /// <summary>A collision as the engine would report it; scripts' handlers are called by their own code or tests.</summary>
     public class Collision2D
     {
@@ -204,11 +216,18 @@ namespace UnityEngine
         public float distance { get; set; }
         public static implicit operator bool(RaycastHit2D h) => !Object.IsNull(h.collider);
     }
-    /// <summary>No physics: a raycast hits nothing.</summary>
+    /// <summary>No physics: a ray of zero direction (a point query, as a tap uses it) finds the
+    /// enabled collider of an active object at that point; any other ray hits nothing.</summary>
     public static class Physics2D
     {
         public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => default;
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
+        {
+            if (direction != Vector2.zero) return default;
+            Collider2D hit = Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>())
+                .FirstOrDefault(c => c.enabled && c.OverlapPoint(origin));
+            return hit == null ? default : new RaycastHit2D { collider = hit, point = origin };
+        }
     }
 
     // ------------------------------------------------------------------ rendering and audio: values only

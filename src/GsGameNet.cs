@@ -229,7 +229,8 @@ public class GsGameNet : Singleton<GsGameNet>
                                 break;
                             case "conf_version": //版本信息
                             case "Conf_recharge": //充值配置
-                            case "config_explore": //新手引导配置
+                            case "Guide": //新手引导配置
+                            case "config_explore": //海域探索完成度配置
                             case "config_faq": //常见问题
                                 OnRecvConfig(myjson);
                                 break;

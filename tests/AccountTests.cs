@@ -26,8 +26,10 @@ public class AccountTests
         using (Game game = new Game())
         {
             game.Data.configCfgMap["config_flag"].value = "old";
+            game.Data.configCfgMap["Guide"].value = "old";
             game.ToLogin();
-            Assert.Equal(new[] { "config_flag" }, game.Data.strConfig);
+            Assert.Equal(new[] { "config_flag", "Guide" }, game.Data.strConfig);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "Guide.txt")));
             string saved = File.ReadAllText(Path.Combine(Application.persistentDataPath, "config_flag.txt"));
             Assert.Contains("navyflag_1", saved);
             Assert.Contains("\"configversion\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "configversion.txt")));

@@ -143,9 +143,12 @@ public class ArmInfo : GsUIForm {
 	private void DnDelete()
 	{
 		Singleton<UIManager>.Instance.ShowMessageBox("解雇后["+_name.text+"]将消失,是否解雇?", delegate(GameObject go) {
-			// The soldier is dropped from local data before the server is asked, so the local list
-			// no longer holds it while the reply is pending.
+			// The soldier is dropped from local data and from both formations (as the server drops
+			// it) before the server is asked, so the local lists no longer hold it while the reply
+			// is pending.
 			Singleton<GsGameData>.Instance.propArmData.Remove(propInfo.id);
+			Singleton<GsGameData>.Instance.attackTerms.RemoveAll(t => t.code == propInfo.id);
+			Singleton<GsGameData>.Instance.defendTerms.RemoveAll(t => t.code == propInfo.id);
 			table.Clear();
 			table.Add("id", propInfo.id.ToString());
 			Singleton<GsGameNet>.Instance.GetGameData("dismiss", table);

@@ -55,6 +55,15 @@ public static class GameStart
         return camera;
     }
 
+    /// <summary>A root with a collider and the tag the scripts compare.</summary>
+    static GameObject Body(string name, string tag)
+    {
+        GameObject body = Root(name);
+        body.tag = tag;
+        body.AddComponent<BoxCollider2D>();
+        return body;
+    }
+
     static void DeclareScenes()
     {
         SceneManager.Declare("GsCommon", () =>
@@ -103,6 +112,17 @@ public static class GameStart
             attack.Win.gameObject.SetActive(false);
             attack.Fail.gameObject.SetActive(false);
             attack.gold = Child(canvas, "Win/gold").AddComponent<Text>();
+            // The two boats face each other; the sea, the side wall they bounce from and the
+            // bottom that kills what falls into it, tagged as the units compare them.
+            attack.PlayerBoat = Body("PlayerBoat", "Player").transform;
+            attack.PlayerBoat.position = new Vector3(-4, 0, 0);
+            attack.PlayerBoat.gameObject.AddComponent<PlayerBoatMove>();
+            attack.EnemyBoat = Body("EnemyBoat", "Enemy").transform;
+            attack.EnemyBoat.position = new Vector3(4, 0, 0);
+            attack.EnemyBoat.gameObject.AddComponent<EnemyBoatMove>();
+            Body("Sea", "Sea");
+            Body("Border", "Border");
+            Body("BottomBorder", "BottomBorder").AddComponent<ObjOfBorder>();
         });
         SceneManager.Declare("GsCreateBoat", () =>
         {
@@ -229,6 +249,75 @@ public static class GameStart
             form.btn_seaPoacher = Child(form.gameObject, "btn_2").AddComponent<Button>();
             form.btn_Privateer = Child(form.gameObject, "btn_0").AddComponent<Button>();
         });
+        DeclareUnits();
+    }
+
+    /// <summary>
+    /// The battle's units (GsAttack names, tags and places them; the rest of a soldier is a
+    /// placeholder): the chest holds only its health; the shield soldier's barrier and the medic's
+    /// kit sit three levels down, where their scripts look for the unit; the fire spell and its
+    /// explosion, taken from the pool by name.
+    /// </summary>
+    static void DeclareUnits()
+    {
+        Resources.DeclareWrittenPrefab("Prefabs/arms/arm_10000", () =>
+        {
+            GameObject chest = Root("arm_10000");
+            chest.AddComponent<HealthOfBoatScript>();
+            chest.AddComponent<BoxCollider2D>();
+            return chest;
+        });
+        foreach (int armid in new[] { 10001, 10003, 10005, 10012, 10013 })
+        {
+            int id = armid;
+            Resources.DeclarePrefab("Prefabs/arms/arm_" + id, () => Soldier(id));
+        }
+        Resources.DeclarePrefab("Prefabs/arms/arm_10002", () =>
+        {
+            GameObject weapon = Child(Soldier(10002), "body/hand/jiejie_10007");
+            weapon.AddComponent<JiejieScript>();
+            GameObject barrier = Child(weapon, "Bullet_10007");
+            barrier.SetActive(false);
+            barrier.AddComponent<jiejie>();
+            barrier.AddComponent<BoxCollider2D>();
+            return weapon.transform.root.gameObject;
+        });
+        Resources.DeclarePrefab("Prefabs/arms/arm_10004", () =>
+        {
+            GameObject weapon = Child(Soldier(10004), "body/hand/medic_10011");
+            weapon.AddComponent<MedicScript>().prefabs = Resources.Load<GameObject>("Prefabs/Bullet/zhiliaoshu");
+            return weapon.transform.root.gameObject;
+        });
+        Resources.DeclarePrefab("Prefabs/Bullet/zhiliaoshu", () =>
+        {
+            GameObject effect = Root("zhiliaoshu");
+            effect.AddComponent<Treatment>();
+            return effect;
+        });
+        Resources.DeclarePrefab("Prefabs/Bullet/huobaoshu_10008", () =>
+        {
+            GameObject bullet = Body("huobaoshu_10008", "Magic");
+            bullet.AddComponent<Rigidbody2D>();
+            bullet.AddComponent<BulletScript>().prefabs = Resources.Load<GameObject>("Prefabs/Bullet/baozha");
+            return bullet;
+        });
+        Resources.DeclarePrefab("Prefabs/Bullet/baozha", () =>
+        {
+            GameObject effect = Body("baozha", "Untagged");
+            effect.AddComponent<Explode>();
+            return effect;
+        });
+    }
+
+    /// <summary>A soldier or a hull part: its place in the battle, its health and its body.</summary>
+    static GameObject Soldier(int armid)
+    {
+        GameObject arm = Root("arm_" + armid);
+        arm.AddComponent<PlayerManage>();
+        arm.AddComponent<HealthScript>();
+        arm.AddComponent<BoxCollider2D>();
+        arm.AddComponent<Rigidbody2D>();
+        return arm;
     }
 
     static void Form<T>(string path, string name, Action<T> setup) where T : Component

@@ -16,8 +16,8 @@ public class GunPowderScript : MonoBehaviour
     }
     void Start()
     {
-        // bullet is never assigned in the code shown, so leftTime and shootType need it set before
-        // Start.
+        // The config id follows the first '_' of the name, as for BulletScript.
+        bullet = Singleton<GsGameData>.Instance.bulletCfg[int.Parse(gameObject.name.Split('_')[1].Split('(')[0])];
         Destroy(this.gameObject, bullet.leftTime);
         Shoting();
     }

@@ -18,6 +18,7 @@ namespace UnityEngine
         static Dictionary<string, string> index; // "dir/name" lower-case, no extension → file
         static readonly Dictionary<string, Func<GameObject>> prefabDecls = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
+        static readonly HashSet<string> written = new HashSet<string>(); // roots that are not placeholders
         static readonly string[] textExt = { ".txt", ".json", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml", ".md" };
 
         /// <summary>The Resources folder (a setting). Default: the nearest src/Assets/Resources
@@ -63,6 +64,15 @@ namespace UnityEngine
         {
             prefabDecls[Key(path)] = build;
             cache.Remove("go:" + Key(path));
+            written.Remove(Key(path));
+        }
+
+        /// <summary>As DeclarePrefab, for a prefab whose root the start writes in full: there
+        /// GetComponent finds only what build added, as in Unity (its children stay placeholders).</summary>
+        public static void DeclareWrittenPrefab(string path, Func<GameObject> build)
+        {
+            DeclarePrefab(path, build);
+            written.Add(Key(path));
         }
 
         static GameObject Prefab(string path, bool orBlank)
@@ -76,7 +86,7 @@ namespace UnityEngine
             try
             {
                 root = build != null ? build() : new GameObject((path ?? "").Replace('\\', '/').Trim('/').Split('/').Last());
-                if (root != null) { root.transform.SetParent(null, false); root.assetRoot = true; root.placeholder = true; }
+                if (root != null) { root.transform.SetParent(null, false); root.assetRoot = true; root.placeholder = !written.Contains(key); }
             }
             finally { Engine.EndBuild(); }
             if (root != null) cache["go:" + key] = root;
@@ -146,7 +156,7 @@ namespace UnityEngine
         internal static void ResetAll()
         {
             foreach (Object o in cache.Values) if (o is GameObject g && !g.destroyed) Engine.DestroyNow(g);
-            cache.Clear(); prefabDecls.Clear(); index = null;
+            cache.Clear(); prefabDecls.Clear(); written.Clear(); index = null;
         }
     }
 

@@ -39,23 +39,27 @@ public class ToolCode : Singleton<ToolCode>
     }
 
     /// <summary>
-    /// strGuideid lists the finished guide steps ("1,2,3,"). nStep is the first Guide step not in
-    /// it; once every step is in it the guide is finished and IsNoviceGuide is true.
+    /// strGuideid lists the guide steps reported done ("3,9,12,"; claimed exploration ids share the
+    /// list and are not Guide steps). The guide goes on at the step after the highest one done; once
+    /// the last step is done it is finished and IsNoviceGuide is true.
     /// </summary>
     public void IsGuideComplete()
     {
         GsGameData data = Singleton<GsGameData>.Instance;
-        string[] finished = (data.strGuideid ?? string.Empty).Split(',');
-        foreach (int id in data.guideCfgMap.Keys.OrderBy(k => k))
+        int done = 0;
+        foreach (string id in (data.strGuideid ?? string.Empty).Split(','))
         {
-            if (!finished.Contains(id.ToString()))
+            int step;
+            if (int.TryParse(id, out step) && data.guideCfgMap.ContainsKey(step) && step > done)
             {
-                data.nStep = id;
-                data.IsNoviceGuide = false;
-                return;
+                done = step;
             }
         }
-        data.IsNoviceGuide = true;
+        data.IsNoviceGuide = done == data.guideCfgMap.Keys.Max();
+        if (!data.IsNoviceGuide)
+        {
+            data.nStep = done + 1;
+        }
     }
 
     /// <summary>

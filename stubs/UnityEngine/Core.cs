@@ -15,12 +15,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         /// <summary>The frame's time × timeScale (fixedDeltaTime inside FixedUpdate).</summary>
         public static float deltaTime => inFixed ? fixedDeltaTime : dt;
-        public static float unscaledDeltaTime => udt;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; private set; }
         public static float fixedTime { get; internal set; }
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         public static int frameCount { get; private set; }
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
@@ -122,7 +120,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         internal static void EndFrame() { }
         internal static void ResetAll() { held.Clear(); downFrame.Clear(); upFrame.Clear(); mousePosition = Vector3.zero; }
@@ -174,7 +171,6 @@ namespace UnityEngine
     {
         public Vector2 velocity { get; set; }
         public float gravityScale { get; set; } = 1f;
-        public bool isKinematic { get; set; }
         /// <summary>Nothing moves: the force is not applied.</summary>
         public void AddForce(Vector2 force) { }
     }
@@ -202,18 +198,15 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
         public Rigidbody2D rigidbody => collider?.attachedRigidbody;
         public GameObject gameObject => collider?.gameObject;
         public Transform transform => collider?.transform;
-        public Vector2 relativeVelocity { get; set; }
     }
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
         public Transform transform => collider?.transform;
         public Vector2 point { get; set; }
-        public float distance { get; set; }
         public static implicit operator bool(RaycastHit2D h) => !Object.IsNull(h.collider);
     }
     /// <summary>No physics: a ray of zero direction (a point query, as a tap uses it) finds the
@@ -236,15 +229,12 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public Material material { get; set; }
     }
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     /// <summary>Silent: play, pause and stop only change the state it reports.</summary>
@@ -252,10 +242,8 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void PlayOneShot(AudioClip c) { }
         public void Pause() => isPlaying = false;
         public void UnPause() => isPlaying = true;
         public void Stop() => isPlaying = false;

@@ -27,11 +27,6 @@ namespace UnityEngine
             }
             return target;
         }
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            using JsonDocument doc = JsonDocument.Parse(json);
-            Fill(target, doc.RootElement, 0);
-        }
 
         static IEnumerable<FieldInfo> FieldsOf(Type t)
         {

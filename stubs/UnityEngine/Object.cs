@@ -15,7 +15,6 @@ namespace UnityEngine
         string objName = "";
 
         public virtual string name { get => objName; set => objName = value ?? ""; }
-        public int GetInstanceID() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         internal static bool IsNull(Object o) => (object)o == null || o.destroyed;
@@ -43,10 +42,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) Engine.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

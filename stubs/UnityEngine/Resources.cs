@@ -151,7 +151,6 @@ namespace UnityEngine
         public static Object[] LoadAll(string path) => LoadAll<Object>(path);
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true, progress = 1 };
-        public static void UnloadAsset(Object asset) { }
 
         internal static void ResetAll()
         {
@@ -263,7 +262,6 @@ namespace UnityEngine
         public RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
-        public void Release() { }
     }
 
     /// <summary>Only loaded, never used: null when the file does not exist.</summary>
@@ -271,6 +269,5 @@ namespace UnityEngine
     {
         public static AssetBundle LoadFromFile(string path) =>
             File.Exists(path) ? new AssetBundle { name = Path.GetFileName(path) } : null;
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         bool allow = true;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get => allow; set => allow = value; }
         internal string scene;
     }

@@ -88,7 +88,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
         public EventSystem currentInputModule { get; }
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() => used = true;
     }
@@ -98,15 +97,12 @@ namespace UnityEngine.EventSystems
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerEnter { get; set; }
-        public GameObject pointerDrag { get; set; }
         public Camera pressEventCamera => Camera.main;
-        public Camera enterEventCamera => Camera.main;
         public int clickCount { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
@@ -159,8 +155,6 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
     }
     public class MaskableGraphic : Graphic { }
 
@@ -170,7 +164,6 @@ namespace UnityEngine.UI
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
         public float lineSpacing { get; set; } = 1f;
-        public bool supportRichText { get; set; } = true;
         /// <summary>Each change prints "&lt;path&gt;: &lt;text&gt;" (the screen).</summary>
         public virtual string text
         {
@@ -209,10 +202,7 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
-        public float fillAmount { get; set; } = 1f;
         public Type type { get; set; }
-        public bool preserveAspect { get; set; }
         public Material material { get; set; }
         /// <summary>Sizes the rectangle to the sprite's pixel size.</summary>
         public void SetNativeSize()
@@ -229,7 +219,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
         public bool IsInteractable() => interactable && isActiveAndEnabled;
     }
 
@@ -249,7 +238,6 @@ namespace UnityEngine.UI
         bool on;
         ToggleGroup toggleGroup;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
 
         /// <summary>Setting a new value fires onValueChanged; turning on turns the group's others off.</summary>
         public bool isOn
@@ -356,8 +344,6 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-        public Vector2 cellSize { get; set; } = new Vector2(100, 100);
-        public Vector2 spacing { get; set; }
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
     }

@@ -113,6 +113,7 @@ public class AccountTests
             game.Do("send UICanvas onBtnClick");
             game.Until(() => Game.InScene("GsCreatePlayer"));
             Assert.Equal(user, File.ReadAllText(Path.Combine(Application.persistentDataPath, "Account.txt")).Trim());
+            Assert.DoesNotContain("Exception:", game.Screen);
         }
     }
 

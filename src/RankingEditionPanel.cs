@@ -85,6 +85,8 @@ public class RankingEditionPanel : GsUIForm
                 go.InitInfo(json["list"][i], i);
             }
         }
+        // Each row's title stored that row's bonus and id; the player's own are put back.
+        Config.Instance.getTitleByIntegral(Singleton<GsGameData>.Instance.player.integral);
     }
 
     private void gridClear(Transform trans)

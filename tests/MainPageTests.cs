@@ -207,8 +207,12 @@ public class MainPageTests
         using (Game game = new Game())
         {
             Main(game, "11");
+            game.Do("click UICanvas/btn_ranking"); // other players' titles leave the player's own
+            game.Do("click UICanvas/RankingEditionPanel(Clone)/btnPirates");
+            game.Until(() => game.Screen.Contains("独眼杰克"));
+            game.Do("click UICanvas/RankingEditionPanel(Clone)/btn_close");
             TitleInfo[] rows = OpenTitles(game);
-            Assert.Equal("海军·正义榜", Text(game, "UICanvas/TitlePanel(Clone)/tTitle"));
+            Assert.Equal(new[] { "海军·正义榜", "0%" }, new[] { "tTitle", "AddAttack" }.Select(t => Text(game, "UICanvas/TitlePanel(Clone)/" + t)));
             Assert.Equal(new[] { "见习水兵", "海军上士", "海军上校", "海军元帅" }, rows.Select(r => r.title.text));
             Assert.Equal(Red, rows[0].title.color);
             Assert.NotEqual(Red, rows[1].title.color);

@@ -122,53 +122,102 @@ public class WorldTests
         }
     }
 
-    [Fact]
-    public void NoviceGuideStepsGiveGoldASoldierButtonsAndTheFinish()
+    /// <summary>The player's command; then the guide panel shows the text of the step it leads to.</summary>
+    static void Guide(Game game, string command, string next)
+    {
+        int shown = game.Screen.Length;
+        game.Do(command);
+        game.Until(() => game.Screen.IndexOf("GuidePanel(Clone)/info: " + next, shown) >= 0);
+    }
+
+    static bool Shown(string path) { return GameObject.Find(path) != null; }
+
+    [Fact] // job 26
+    public void NoviceGuideGoesOnByTappingWhatEachStepHighlightsToTheFinish()
     {
         using (Game game = new Game())
         {
             game.ToMain("Novice");
-            Assert.Equal(1, game.Data.nStep);
             Assert.Contains("GuidePanel(Clone)/info: 欢迎来到大航海时代！", game.Screen);
-            Assert.True(GameObject.Find("UICanvas/btn_city").activeSelf);
-            Assert.Null(GameObject.Find("UICanvas/btn_gangkou"));
-            int soldiers = game.Data.propArmData.Count;
+            Assert.True(Shown("UICanvas/btn_city") && !Shown("UICanvas/btn_gangkou"));
 
-            // Each screen reports its steps; they are sent from the world map, where no screen of
-            // the port or the city hides an object a step highlights.
-            Singleton<SceneManage>.Instance.ChangeScene(SceneManage.SceneId.GsWorldMap, true, false);
-            game.Until(() => Game.InScene("GsWorldMap"));
-            // A step reported before the ones ahead of it moves the guide past it.
-            Singleton<GsGameNet>.Instance.GetGameData("updateguide", new Hashtable { { "id", "3" } });
-            game.Until(() => game.Data.nStep == 4);
-            for (int id = 1; id <= 26; id++)
-            {
-                if (id == 3)
-                {
-                    continue;
-                }
-                Singleton<GsGameNet>.Instance.GetGameData("updateguide", new Hashtable { { "id", id.ToString() } });
-                string done = "," + id + ",";
-                game.Until(() => ("," + game.Data.strGuideid).EndsWith(done));
-                game.Frames(1);
-                if (id == 17)
-                {
-                    Assert.Contains("GuidePanel(Clone)/info: 点击海域，搜索可以攻打的船队。", game.Screen);
-                }
-            }
-            game.Frames(1);
-            Assert.DoesNotContain("Exception", game.Screen);
+            // The city: the tap opens it, a soldier bought, the list, close.
+            Guide(game, "click UICanvas/btn_city", "选一名船员，点击购买招募他。");
+            game.Do("click UICanvas/CityPanel(Clone)/armPanel/listPanel/arm_1101/btn_500_0_1101");
+            Guide(game, "click UICanvas/MessageBox(Clone)/btn_ok", "招募成功！");
+            game.Until(() => game.Screen.Contains("Text: 购买成功"));
             Assert.Contains("Text: 获得金币：1000", game.Screen);
-            Assert.Contains("Text: 赠送一个盾士", game.Screen);
-            Assert.Contains("Text: 完成新手引导！！", game.Screen);
+            Guide(game, "click UICanvas/CityPanel(Clone)/armPanel/listPanel", "关闭城市，回到主页。");
+            Guide(game, "click UICanvas/CityPanel(Clone)/btn_close", "点击港口");
+            game.Until(() => game.Screen.Contains("Text: 赠送一个盾士"));
+            Assert.True(Shown("UICanvas/btn_gangkou") && !Shown("UICanvas/btn_go"));
+
+            // The port: look, a soldier's info, advance, place one by a long press, aim, save, defence, back.
+            Guide(game, "click UICanvas/btn_gangkou", "这里是你的战船");
+            Guide(game, "click BottomCanvas/content", "点击一名船员");
+            game.Do("click BottomCanvas/toggle_2");
+            Transform content = GameObject.Find("BottomCanvas/content").transform;
+            Guide(game, "click BottomCanvas/content/" + content.GetChild(0).name, "两名同类同级");
+            game.Do("click UICanvas/ArmInfoPanel(Clone)/arminfo/btn_up");
+            Guide(game, "click UICanvas/MessageBox(Clone)/btn_ok", "进阶成功！关闭信息面板。");
+            game.Until(() => game.Screen.Contains("Text: 进阶成功！"));
+            Guide(game, "click UICanvas/ArmInfoPanel(Clone)/arminfo/btn_close", "长按兵营中的船员");
+            game.Frames(1);
+            string placed = content.GetChild(0).name;
+            game.Do("down BottomCanvas/content/" + placed);
+            game.Until(() => game.Data.propArmData[int.Parse(placed.Split('_')[2])].isUsed == 2);
+            Guide(game, "send Boat/" + placed + " OnCollisionEnter2D Boat/10012_1_0", "点击船员，调整他的攻击方向。");
+            game.Do("send Boat/" + placed + " OnClick");
+            Guide(game, "click UICanvas/Arrow/ok", "点击保存");
+            game.Do("click BottomCanvas/btn_save");
+            Guide(game, "click UICanvas/MessageBox(Clone)/btn_ok", "切换到防守阵型");
+            game.Until(() => game.Screen.Contains("Text: 保存成功"));
+            Guide(game, "click UICanvas/btn_deffend", "布阵完成，返回主页。");
+            Guide(game, "click BottomCanvas/btn_cancel", "点击出击");
+            Assert.True(Shown("UICanvas/btn_go") && !Shown("UICanvas/btn_family"));
+
+            // The sea; the world map's part as its script would do it: the search at the tapped
+            // cell, the guide shown again after the battle.
+            Guide(game, "click UICanvas/btn_go", "这是世界海图");
+            Guide(game, "click UICanvas/WorldMap/Map/Boat/myBoat", "点击海域");
+            game.Do("click 50,51");
+            OpenSearch(game, 50, 51);
+            game.Until(() => game.Screen.Contains("GuidePanel(Clone)/info: 找到敌人了"));
+            game.Do("click UICanvas/SearchPanel(Clone)/btn_0");
+            game.Until(() => game.Data.searchinfo.data != null);
+            game.Do("click UICanvas/SearchPanel(Clone)/infoPanel/btn_attack");
+            game.Until(() => Game.InScene("GsAttack") && Singleton<GsAttack>.Instance.StartWar);
+            Guide(game, "key A", "战斗结束");
+            Guide(game, "click UICanvas/Win/close", "打下的海域");
+            game.Do("send GsAttack Return");
+            game.Until(() => Game.InScene("GsWorldMap"));
+            Singleton<ToolCode>.Instance.StartGuide();
+            Guide(game, "click UICanvas/WorldMap/Map/Boat/myBoat", "点击相邻的海域");
+            Guide(game, "click 50,51", "回到港口");
+            OpenSearch(game, 50, 51);
+            game.Do("click UICanvas/SearchPanel(Clone)/infoPanel/btn_goport");
+            game.Until(() => Game.InScene("GsCreateBoat"));
+            game.Frames(1);
+            game.Do("click UICanvas/btn_AkeyToEat");
+            Guide(game, "click UICanvas/MessageBox(Clone)/btn_ok", "保存防守阵型");
+            Guide(game, "click BottomCanvas/btn_save", "点击家族");
+            int shown = game.Screen.Length;
+            game.Do("click UICanvas/MessageBox(Clone)/btn_ok");
+            game.Until(() => game.Screen.IndexOf("Text: 保存成功", shown) >= 0);
+            Guide(game, "click BottomCanvas/btn_cancel", "点击家族");
+            Assert.True(Shown("UICanvas/btn_family") && !Shown("UICanvas/btn_log"));
+
+            // The family: a foster finishes the guide; all six buttons.
+            Guide(game, "click UICanvas/btn_family", "培养女郎");
+            game.Do("click btnFoster");
+            game.Do("click UICanvas/MessageBox(Clone)/btn_ok");
+            game.Until(() => game.Screen.Contains("Text: 完成新手引导！！"));
             Assert.True(game.Data.IsNoviceGuide);
-            Assert.Equal(25000, game.Data.player.gold);
-            Assert.Equal(soldiers + 1, game.Data.propArmData.Count);
-            Assert.False(Singleton<UIManager>.Instance.UIFormMap.ContainsKey("GuidePanel"));
-            Singleton<SceneManage>.Instance.ChangeScene(SceneManage.SceneId.GsMain, true, false);
+            Assert.DoesNotContain("Exception", game.Screen);
+            game.Do("click UICanvas/Homeland/btnReturn");
             game.Until(() => Game.InScene("GsMain"));
             game.Frames(2);
-            Assert.True(GameObject.Find("UICanvas/btn_family").activeSelf);
+            Assert.True(Shown("UICanvas/btn_log") && Shown("UICanvas/Acting"));
         }
     }
 }

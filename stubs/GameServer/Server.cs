@@ -32,8 +32,9 @@ namespace GameServer
         public const string RedeemCode = "NAVY2026";
         public const int StartGold = 20000, StartDiamond = 500, StartArmsNum = 20, StartX = 50, StartY = 50;
         public const int SearchLimit = 20, ToGoldTotal = 5, FlushPrice = 20, GirlCooldown = 21600;
-        /// <summary>The guide step whose updateguide gifts a shield soldier ("赠送一个盾士").</summary>
-        public const int GiftStep = 9;
+        /// <summary>The guide step whose updateguide gifts a shield soldier ("赠送一个盾士"): the city's
+        /// last, so that the port's advance (step 9) finds two of a kind.</summary>
+        public const int GiftStep = 5;
         /// <summary>Integral a won fight moves: towards pirate against navy, towards navy against pirates.</summary>
         public const int WinIntegral = 10;
         /// <summary>Guide steps that pay gold when finished.</summary>

@@ -124,6 +124,7 @@ namespace UnityEngine
                 if (o == null) throw new ArgumentException("not found: " + s);
                 return t == typeof(GameObject) ? o : (object)o.components.FirstOrDefault(t.IsInstanceOfType);
             }
+            if (t == typeof(Collision2D)) return new Collision2D { collider = (Collider2D)ConvertArg(s, typeof(Collider2D)) };
             if (t.IsEnum) return Enum.Parse(t, s, true);
             return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }

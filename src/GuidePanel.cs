@@ -6,7 +6,8 @@ using UnityEngine.UI;
 /// 新手引导界面: the step's text and the finger pointing at the highlighted object. The step's
 /// Guide row says what completes it (triggerid): "click", a tap on the highlighted object; the
 /// name of a form (ArmInfoPanel), that form being open; these two this panel reports. Any other
-/// triggerid names the screen that reports the step itself.
+/// triggerid names the screen that reports the step itself. (ArmInfo takes step 8 on by itself only
+/// while IsGuide, which the reply to the port's earlier step has cleared.)
 /// </summary>
 public class GuidePanel : Singleton<GuidePanel>
 {

@@ -260,7 +260,8 @@ public class MainPageTests
         {
             Main(game, "13");
             game.Do("click UICanvas/btn_city");
-            game.Until(() => game.Screen.Contains("listPanel/arm_1301/name: 法师"));
+            // The list fills one slot a frame: the two tapped below are in first.
+            game.Until(() => game.Screen.Contains("listPanel/arm_1301/name: 法师") && game.Screen.Contains("listPanel/arm_1101/name: 火枪手"));
             Assert.Equal("50", Text(game, Arms + "arm_1301/price/Text"));
             game.Do("click " + Arms + "arm_1301/btn_50_1_1301");
             Assert.Contains("是否消耗50钻石进行购买?", game.Screen);
@@ -294,7 +295,7 @@ public class MainPageTests
         {
             Main(game, "cr");
             game.Do("click UICanvas/btn_city");
-            game.Until(() => game.Screen.Contains("listPanel/arm_1501/name"));
+            game.Until(() => game.Screen.Contains("listPanel/arm_1501/name") && game.Screen.Contains("listPanel/arm_1101/name"));
             game.Data.player.gold = 599;
             game.Do("click " + Arms + "arm_1201/btn_600_0_1201");
             Tip(game, "金币不足");

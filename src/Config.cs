@@ -32,7 +32,7 @@ public class Config : Singleton<Config>{
     {
         if (_instance == null)
         {
-            _instance = new Config();
+            _instance = this;
         }
     }
 

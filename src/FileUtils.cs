@@ -147,7 +147,8 @@ public class FileUtils : Singleton<FileUtils>{
     {
         WWW bundle = new WWW(path + "//" + name);
         yield return bundle;
-        if(bundle.isDone)
+        // A failed download saves nothing.
+        if(bundle.isDone && bundle.error == null)
         {
             byte[] model = bundle.bytes;
             int length = model.Length;
@@ -176,7 +177,6 @@ public class FileUtils : Singleton<FileUtils>{
         {
             //	如果此文件存在则打开
             sw = t.CreateText();	//	重写
-            return;
         }
         //写入二进制信息
         sw.BaseStream.Write(info, 0, length);

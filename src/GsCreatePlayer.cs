@@ -69,4 +69,9 @@ public class GsCreatePlayer : MonoBehaviour
         // table is set to null here, so this screen can send these requests only once.
         table = null;
     }
+
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener("createplayer", OnCompleteCreate);
+    }
 }

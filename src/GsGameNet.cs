@@ -757,7 +757,7 @@ public class GsGameNet : Singleton<GsGameNet>
 
     public string OpenReadWithHttps(string URL, string strPostdata, string strEncoding)
     {
-        Encoding encoding = Encoding.Default;
+        Encoding encoding = Encoding.GetEncoding(strEncoding);
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(URL);
         request.Method = "post";
         request.Accept = "text/html, application/xhtml+xml, */*";
@@ -765,7 +765,10 @@ public class GsGameNet : Singleton<GsGameNet>
 
         byte[] buffer = encoding.GetBytes(strPostdata);
         request.ContentLength = buffer.Length;
-        request.GetRequestStream().Write(buffer, 0, buffer.Length);
+        using (Stream stream = request.GetRequestStream())
+        {
+            stream.Write(buffer, 0, buffer.Length);
+        }
         HttpWebResponse response = (HttpWebResponse)request.GetResponse();
         using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(strEncoding)))
         {
@@ -827,24 +830,8 @@ public class GsGameNet : Singleton<GsGameNet>
             {
                 if (Application.platform == RuntimePlatform.WindowsEditor) //过滤
                 {
-                    if (servVersion.version != Singleton<GsGameData>.Instance.versionCfg.version && servVersion.isMust != 0) //需要更新
-                    {
-                        using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-                        {
-                            using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-                            {
-                                if (Singleton<GsGameData>.Instance.apkDownLoadUrl == null) //启动资源有连接地址则使用，没有则使用配置信息
-                                {
-                                    jo.Call("download", Singleton<GsGameData>.Instance.versionCfg.downurl); //这是html5界面调用
-                                }
-                                else
-                                {
-                                    jo.Call("download", Singleton<GsGameData>.Instance.apkDownLoadUrl); //这是unity界面调用
-                                }
-                            }
-                        }
-                        return;
-                    }
+                    // The editor has no Android activity to download with, so a forced version is
+                    // not applied there and the tables are checked as usual.
                 }
                 else if (Application.platform == RuntimePlatform.Android)
                 {
@@ -871,19 +858,14 @@ public class GsGameNet : Singleton<GsGameNet>
                 {
                     if (servVersion.version != Singleton<GsGameData>.Instance.versionCfg.version && servVersion.isMust != 0) //需要更新
                     {
-                        using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                        // The page has no Android activity: its script is asked to download.
+                        if (Singleton<GsGameData>.Instance.apkDownLoadUrl == null) //启动资源有连接地址则使用，没有则使用配置信息
                         {
-                            using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
-                            {
-                                if (Singleton<GsGameData>.Instance.apkDownLoadUrl == null) //启动资源有连接地址则使用，没有则使用配置信息
-                                {
-                                    jo.Call("download", Singleton<GsGameData>.Instance.versionCfg.downurl); //这是html5界面调用
-                                }
-                                else
-                                {
-                                    jo.Call("download", Singleton<GsGameData>.Instance.apkDownLoadUrl); //这是unity界面调用
-                                }
-                            }
+                            Application.ExternalCall("download", Singleton<GsGameData>.Instance.versionCfg.downurl); //这是html5界面调用
+                        }
+                        else
+                        {
+                            Application.ExternalCall("download", Singleton<GsGameData>.Instance.apkDownLoadUrl); //这是unity界面调用
                         }
                         return;
                     }

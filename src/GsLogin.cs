@@ -158,7 +158,7 @@ public class GsLogin : MonoBehaviour
             string[] tmpAryGift = tmpGift.Split(',');
             // An entry whose first two parts are both "-1" is not a box; its third part holds the
             // camp reward state.
-            if (tmpAryGift[0] != "-1" && tmpAryGift[1] != "-1")
+            if (tmpAryGift[0] != "-1" || tmpAryGift[1] != "-1")
             {
                 Singleton<GsGameData>.Instance.BoxGiftList.Add(tmpGift);
             }
@@ -237,9 +237,13 @@ public class GsLogin : MonoBehaviour
 
     public void OnBackBtnClick()
     {
-        AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-        androidJavaObject.Call("startLogout");
+        using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+        {
+            using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                androidJavaObject.Call("startLogout");
+            }
+        }
     }
    
     /// <summary>

@@ -37,6 +37,7 @@ public class ScreenShot : MonoBehaviour
         RenderTexture.active = null;
         Destroy(rt); 
         byte[] bytes = screenShot.EncodeToPNG();
+        Destroy(screenShot);
         // name is used as a file name under persistentDataPath and overwrites any file already
         // there.
         string filename = @Application.persistentDataPath + "/" + name;

@@ -120,8 +120,7 @@ public class SystemSettings : GsUIForm
         Singleton<GsGameNet>.Instance.GetGameData("exchange", table);
     }
     /// <summary>
-    /// Reward keys are optional, so each is found by a substring test on the serialized JSON before
-    /// indexing it.
+    /// Reward keys are optional, so each is looked up among the reply's keys before indexing it.
     /// </summary>
     void OnExchange(JsonData json)
     {
@@ -130,8 +129,7 @@ public class SystemSettings : GsUIForm
         int gold = 0;
         int dia = 0;
         float time = 0;
-        string list = json.ToJson();
-        if (list.Contains("alist"))
+        if (json.ContainsKey("alist"))
         {
             for (int i = 0; i < json["alist"].Count; i++)
             {
@@ -146,7 +144,7 @@ public class SystemSettings : GsUIForm
         }
 
         // Gold and diamond are only announced here; this method never adds them to player totals.
-        if (list.Contains("gold"))
+        if (json.ContainsKey("gold"))
         {
             gold = (int)json["gold"];
             if (gold > 0)
@@ -155,7 +153,7 @@ public class SystemSettings : GsUIForm
                 Singleton<UIManager>.Instance.ShowMessage("获得金币：" + gold, time);
             }
         }
-        if (list.Contains("diamond"))
+        if (json.ContainsKey("diamond"))
         {
             dia = (int)json["diamond"];
             if (dia > 0)
@@ -165,7 +163,7 @@ public class SystemSettings : GsUIForm
             }
         }
 
-        if (list.Contains("boat"))
+        if (json.ContainsKey("boat"))
         {
             time += 0.5f;
             Singleton<GsGameData>.Instance.propBoatData.Add((int)json["boat"]);
@@ -188,9 +186,13 @@ public class SystemSettings : GsUIForm
         }
         else if (Application.platform == RuntimePlatform.Android)
         {
-            AndroidJavaClass jcls_UnityPlayerActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject currentActivity = jcls_UnityPlayerActivity.GetStatic<AndroidJavaObject>("currentActivity");
-            currentActivity.Call("startLogout");
+            using (AndroidJavaClass jcls_UnityPlayerActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            {
+                using (AndroidJavaObject currentActivity = jcls_UnityPlayerActivity.GetStatic<AndroidJavaObject>("currentActivity"))
+                {
+                    currentActivity.Call("startLogout");
+                }
+            }
         }
         else if (Application.platform == RuntimePlatform.WebGLPlayer)
         {

@@ -38,7 +38,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void AForcedVersionHandsTheDownloadToTheActivity()
+    public void AForcedVersionHandsTheDownloadToThePlatformAndTheEditorGoesOn()
     {
         string folder = Path.Combine(Path.GetTempPath(), "navy-res-" + System.Guid.NewGuid().ToString("N"));
         foreach (string file in Directory.GetFiles(Resources.Folder, "*.txt"))
@@ -52,14 +52,25 @@ public class AccountTests
         forced.Start(0);
         try
         {
+            // Android asks its activity, WebGL its page; both stay on the logo.
+            foreach (string platform in new[] { "Android", "WebGLPlayer" })
+            {
+                using (Game game = new Game(platform))
+                {
+                    game.Data.postUrl = forced.Url;
+                    UnityEngine.SceneManagement.SceneManager.LoadScene(GameStart.FirstScene);
+                    game.Until(() => game.Screen.Contains(platform == "Android" ? "currentActivity.download(" : "ExternalCall download(http://download.game.example/"));
+                    game.Frames(30);
+                    Assert.True(Game.InScene("GsLogo"));
+                    Assert.DoesNotContain("11/11", game.Screen);
+                }
+            }
+            // The editor has neither: it goes on to the login.
             using (Game game = new Game())
             {
                 game.Data.postUrl = forced.Url;
-                UnityEngine.SceneManagement.SceneManager.LoadScene(GameStart.FirstScene);
-                game.Until(() => game.Screen.Contains("currentActivity.download("));
-                game.Frames(30);
-                Assert.True(Game.InScene("GsLogo"));
-                Assert.DoesNotContain("11/11", game.Screen);
+                game.ToLogin();
+                Assert.DoesNotContain("download(", game.Screen);
             }
         }
         finally

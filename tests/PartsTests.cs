@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -82,6 +83,22 @@ public class PartsTests
 
             Assert.NotNull(files.LoadLocalBundle(dir, "made.txt"));
             Assert.Null(files.LoadLocalBundle(dir, "none.bundle"));
+
+            // A downloaded bundle replaces the file of its name; a failed download saves nothing.
+            System.Func<string, string, IEnumerator> download = (url, name) => (IEnumerator)typeof(FileUtils)
+                .GetMethod("LoadBundleFromWWW", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(files, new object[] { url, name });
+            files.WriteFile("configversion", "old");
+            bool done = false;
+            IEnumerator Downloads()
+            {
+                yield return download(Game.Url, "configversion");
+                yield return download("http://127.0.0.1:1", "none.bundle");
+                done = true;
+            }
+            files.StartCoroutine(Downloads());
+            game.Until(() => done);
+            Assert.Contains("\"configversion\"", File.ReadAllText(Path.Combine(dir, "configversion")));
+            Assert.False(File.Exists(Path.Combine(dir, "none.bundle")));
         }
     }
 
@@ -106,7 +123,9 @@ public class PartsTests
     {
         using (Game game = new Game())
         {
-            game.ToLogin();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(GameStart.FirstScene);
+            Assert.Same(GameObject.Find("GsCommon").GetComponent<Config>(), Config.Instance);
+            game.Until(() => Game.InScene("GsLogin"));
             Config config = Config.Instance;
             Assert.Equal("见习水兵", config.getTitleByIntegral(0));
             Assert.Equal("海军上士", config.getTitleByIntegral(100));

@@ -98,6 +98,10 @@ public class ArmInfo : GsUIForm {
 		{
 			_upPrice.text = Singleton<GsGameData>.Instance.soldierCfg_1 [propInfo.armid + "_" + (propInfo.level + 1)].price.ToString ();
 		}
+		else
+		{
+			_upPrice.text = string.Empty;
+		}
 	}
 	private void setLevel(int level,int IsStar)
 	{

@@ -7,8 +7,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// City screen with two tabs, soldiers and ships. Both tabs share listPanel, btn_flush and text,
-/// which are rebound on every tab switch, so each server reply fills whichever tab is currently
-/// showing.
+/// which are rebound on every tab switch; each list reply fills its own tab's panel, whichever tab
+/// is showing when it comes.
 /// </summary>
 public class CityPanelScript : GsUIForm 
 {
@@ -93,6 +93,8 @@ public class CityPanelScript : GsUIForm
     void OnLoadArmList(JsonData json)
     {
         Singleton<UIManager>.Instance.EndWaiting();
+        Transform listPanel = armPanel.Find("listPanel");
+        Text text = armPanel.Find("text/Text").GetComponent<Text>();
 
         // All slots are hidden first. Only the first N are shown again for N ids, so if the list
         // shrinks, the old entries stay hidden.
@@ -124,6 +126,7 @@ public class CityPanelScript : GsUIForm
     {
         // RemoveEmptyEntries makes "" give no slots and makes "12,,7" give two. Each id must be a
         // key in soldierCfg_2, and there must be no more ids than listPanel has children.
+        Transform listPanel = armPanel.Find("listPanel");
         string[] str = json.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < str.Length; i++)
         {
@@ -218,6 +221,8 @@ public class CityPanelScript : GsUIForm
     void OnLoadBoatList(JsonData json)
     {
         Singleton<UIManager>.Instance.EndWaiting();
+        Transform listPanel = boatPanel.Find("listPanel");
+        Text text = boatPanel.Find("text/Text").GetComponent<Text>();
 
         for (int i = 0; i < listPanel.childCount; i++)
         {
@@ -241,6 +246,7 @@ public class CityPanelScript : GsUIForm
 
     IEnumerator startLoadBoat(string json)
     {
+        Transform listPanel = boatPanel.Find("listPanel");
         string[] str = json.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < str.Length; i++)
         {
@@ -264,9 +270,9 @@ public class CityPanelScript : GsUIForm
 
     void OnClickRecruit(GameObject go)
     {
-        // A purchase is refused when the warehouse capacity is below the number of soldiers
-        // already owned.
-        if (Singleton<GsGameData>.Instance.player.Warehouse < Singleton<GsGameData>.Instance.propArmData.Count)
+        // A purchase is refused when the warehouse is full: its capacity is no more than the
+        // number of soldiers already owned.
+        if (Singleton<GsGameData>.Instance.player.Warehouse <= Singleton<GsGameData>.Instance.propArmData.Count)
         {
             Singleton<UIManager>.Instance.ShowMessage("兵营仓库已达上限，请升级仓库后购买");
             return;

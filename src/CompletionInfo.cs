@@ -12,8 +12,7 @@ public class Completioninfo : MonoBehaviour
     public GameObject reward;
     public Text already;
     /// <summary>
-    /// Claimed means the milestone id appears in strGuideid. This is a substring test, so id 1 also
-    /// matches "12".
+    /// Claimed means the milestone id is one of the comma-separated ids of strGuideid.
     /// </summary>
     public void InitInfo(XploreCfg Xplore)
     {
@@ -21,7 +20,7 @@ public class Completioninfo : MonoBehaviour
         num.text = Xplore.diamond.ToString();
         if (Xplore.percent <= Singleton<GsGameData>.Instance.fDegree && Singleton<GsGameData>.Instance.fDegree >= 0.0002f)
         {
-            if (Singleton<GsGameData>.Instance.strGuideid.Contains(Xplore.id.ToString()))
+            if (System.Array.IndexOf(Singleton<GsGameData>.Instance.strGuideid.Split(','), Xplore.id.ToString()) >= 0)
             {
                 already.gameObject.SetActive(true);
             }

@@ -187,10 +187,11 @@ public class CreatBoat : MonoBehaviour {
     /// </summary>
     private void OnClickBoat(GameObject go) {
         string[] data = go.name.Split('_');
-        nBoatId = int.Parse(data[1]);
-        // The boat id is saved before the prompt so that OnClickSave uploads under the last hull
-        // the player confirmed.
+        int boatId = int.Parse(data[1]);
+        // The boat id is saved once the prompt is confirmed, so that OnClickSave uploads under the
+        // last hull the player loaded.
         Singleton<UIManager>.Instance.ShowMessageBox("确定清空现有船只数据,加载新的船只吗?", delegate (GameObject d) {
+            nBoatId = boatId;
             Singleton<GsCreateBoat>.Instance.LoadBoatInfo(nBoatId);            
         });
     }

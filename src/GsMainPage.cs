@@ -216,10 +216,10 @@ public class GsMainPage : SceneBehaviour
         FaceType();
         _headimg.sprite = Singleton<GsResourceManager>.Instance.IconFlags[Singleton<GsGameData>.Instance.player.face];
         _headimg.SetNativeSize();
-        // This relies on the name LoadBoat gives each arm, armid_level_code, so only the arm with
-        // armid 10100, level 1 and code 0 is found. If no such child exists, the Find returns null
-        // and the next line throws.
-        Transform transform = Boat.Find("10100_1_0");
+        // This relies on the name LoadBoat gives each arm, armid_level_code, built here from the
+        // flag arm's own term (armid 10100), whatever its level and code.
+        TermInfo flag = Singleton<GsGameData>.Instance.attackTerms.Find(term => term.armid == 10100);
+        Transform transform = Boat.Find(flag.armid + "_" + flag.level + "_" + flag.code);
         if (Singleton<GsGameData>.Instance.player.faceType == 1)
         {
             transform.Find("flag").GetComponent<SpriteRenderer>().color = new Color(255, 255, 255);

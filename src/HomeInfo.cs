@@ -272,8 +272,12 @@ public class homeInfo : MonoBehaviour
     void Update()
     {
         currentTime =(int) Singleton<ToolCode>.Instance.ConvertDateTimeInt(System.DateTime.Now);
-        // IsUse is set only from the initial state; nothing here sets it back to true when the
-        // timer reaches zero.
+        // Once the six hours are over the card can be used again and the countdown hides.
+        if (!IsUse && currentTime - nTime > 21600)
+        {
+            IsUse = true;
+            teTime.gameObject.SetActive(false);
+        }
         if (!IsUse)
         {
             teTime.text = Singleton<ToolCode>.Instance.GenerateCoolDownTime_hms(nTime + 21600 - currentTime);

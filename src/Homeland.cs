@@ -76,7 +76,7 @@ public class Homeland : Singleton<Homeland> {
     public void Return() {
         Singleton<SceneManage>.Instance.ChangeScene(SceneManage.SceneId.GsMain, true, false);
     }
-    public void OnDestory() {
+    public void OnDestroy() {
         Resources.UnloadUnusedAssets();
         btnReturn.onClick.RemoveListener(Return);
         table.Clear();

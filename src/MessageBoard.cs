@@ -125,7 +125,7 @@ public class MessageBoard : MonoBehaviour {
             Singleton<UIManager>.Instance.ShowMessage("说话太快了，请休息一下！", 0);
             return;
         }
-        else if (input.text == string.Empty || input.text == null)
+        else if (input.text == null || input.text.Trim() == string.Empty)
         {
             Singleton<UIManager>.Instance.ShowMessage("留言不能为空！", 0);
             return;
@@ -138,7 +138,7 @@ public class MessageBoard : MonoBehaviour {
         // The shared table is reused for every request, so it is cleared before the single msg key
         // is added.
         table.Clear();
-        table.Add("msg",input.text);
+        table.Add("msg",input.text.Trim());
         Singleton<GsGameNet>.Instance.GetGameData("leavemsg", table);
         Singleton<UIManager>.Instance.StartWaiting();
     }

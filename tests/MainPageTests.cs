@@ -102,6 +102,10 @@ public class MainPageTests
         using (Game game = new Game())
         {
             Main(game, "8");
+            game.Data.attackTerms.Find(t => t.armid == 10100).level = 2; // a flag arm of another level is docked too
+            SceneManager.LoadScene("GsMain");
+            game.Until(() => Game.InScene("GsMain"));
+            game.Frames(2);
             game.Do("click UICanvas/btn_change");
             game.Do("click " + Flags + "toggle_3");
             game.Frames(1);
@@ -117,7 +121,7 @@ public class MainPageTests
             Assert.Equal("450", Page(game)._diamond.text);
             Assert.Equal(20, game.Data.FlagHp);
             Assert.Same(Singleton<GsResourceManager>.Instance.IconFlags["pirateflag_2"], Page(game)._headimg.sprite);
-            Assert.Equal(new Color(0, 0, 0), Page(game).Boat.Find("10100_1_0/flag").GetComponent<SpriteRenderer>().color);
+            Assert.Equal(new Color(0, 0, 0), Page(game).Boat.Find("10100_2_0/flag").GetComponent<SpriteRenderer>().color);
         }
     }
 
@@ -289,6 +293,23 @@ public class MainPageTests
     }
 
     [Fact]
+    public void CityTabsKeepTheirOwnListsWhenSwitchedBeforeTheReply()
+    {
+        using (Game game = new Game())
+        {
+            Main(game, "ct");
+            game.Do("click UICanvas/btn_city");
+            game.Do("click " + City + "btn_buyboat");
+            CityPanelScript city = game.Find<CityPanelScript>(City.TrimEnd('/'));
+            Transform arms = city.armPanel.Find("listPanel");
+            game.Until(() => arms.Cast<Transform>().Count(t => t.name.StartsWith("arm_") && t.gameObject.activeSelf) == 5);
+            game.Frames(10);
+            Assert.Contains(City + "boatPanel/listPanel/listPanel_child0/name: ", game.Screen);
+            Assert.DoesNotContain(city.boatPanel.Find("listPanel").Cast<Transform>(), t => t.name.StartsWith("arm_"));
+        }
+    }
+
+    [Fact]
     public void CityRefusesTooLittleGoldOrDiamondsAFullWarehouseAndAnUnpaidRefresh()
     {
         using (Game game = new Game())
@@ -305,7 +326,7 @@ public class MainPageTests
             game.Data.player.diamond = 19;
             game.Do("click " + City + "armPanel/btn_flush");
             Assert.Equal(3, game.Screen.Split("Text: 钻石不足").Length);
-            game.Data.player.Warehouse = 0;
+            game.Data.player.Warehouse = 1; // as many places as soldiers
             game.Do("click " + Arms + "arm_1101/btn_500_0_1101");
             Tip(game, "兵营仓库已达上限，请升级仓库后购买");
             Assert.DoesNotContain(GameObject.Find("UICanvas").transform.Cast<Transform>(), t => t.name == "MessageBox(Clone)");

@@ -95,6 +95,22 @@ public class PortTests
         }
     }
 
+    [Fact]
+    public void AHullTemplateCancelledIsNotTheOneSaved()
+    {
+        using (Game game = new Game())
+        {
+            Port(game, redeem: true);
+            game.Do("click BottomCanvas/toggle_5");
+            game.Do("click BottomCanvas/content_1/boat_2");
+            game.Do("click UICanvas/MessageBox(Clone)/btn_cancel");
+            game.Do("click BottomCanvas/btn_save");
+            Ok(game);
+            Tip(game, "保存成功");
+            Assert.Contains("\"boatid\":" + game.Data.nAttackBoadId + ",\"num\":", game.Screen); // the save's reply
+        }
+    }
+
     // Job 16
     [Fact]
     public void BarracksListPlacesASoldierByLongPressAndSaveMarksItUsed()

@@ -71,6 +71,7 @@ public class WorldTests
         {
             ToSea(game, "Explorer");
             game.Data.fDegree = 1f / 9; // the start cell is one of the nine cells of config_map
+            game.Data.strGuideid += "1012,"; // an id that holds the first milestone's, 101
             CompletionDegree form = Open("CompletionDegree").GetComponent<CompletionDegree>();
             game.Frames(1);
             Assert.Equal("11.11%", form.count.text);

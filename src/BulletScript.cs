@@ -1,5 +1,6 @@
 using Assets.Scripts.Game.Framework;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 /// <summary>
 /// Bullet behaviour for pooled projectiles; the config id comes from the object name, so a prefab
@@ -36,6 +37,7 @@ public class BulletScript : MonoBehaviour
     public Transform PlayerBoat;
     public Transform EnemyBoat;
     private GameObject trBullet;
+    private Queue<GameObject> shownEffects = new Queue<GameObject>();
     private int damage;
     private float shootSpeed;
     private AudioSource audSource;
@@ -50,8 +52,9 @@ public class BulletScript : MonoBehaviour
     }
     void Start()
     {
-        // Parsing runs in Start, which Unity calls only once per object, so a pooled bullet keeps
-        // the config of its first use; the pool key is the name, so that config stays the same.
+        // Unity calls Start once per object, so OnInit runs it again for each later shot of a
+        // pooled bullet, whose side, shooter and range may differ; the pool key is the name, so the
+        // config stays the same.
         string[] shapName = gameObject.name.Split(new char[]{'_'});
         string[] bulletId = shapName[1].Split(new char[]{'('});
         var configId = int.Parse(bulletId[0]);
@@ -106,6 +109,14 @@ public class BulletScript : MonoBehaviour
             MoveSpeed = Quaternion.Euler(playerbody.right * playerbody.localScale.x) * new Vector3(1.0f, -2.0f, 0f) * shootSpeed * EnemyBoat.lossyScale.x * this.nAttackDis;
         }
         currentAngle = Vector3.zero;
+        // Each shot starts its arc afresh, flying, and a crystal that rested on the sea is a
+        // trigger again.
+        dTime = 0f;
+        IsMove = true;
+        if (bullet.id == 10006)
+        {
+            transform.GetComponent<BoxCollider2D>().isTrigger = true;
+        }
     }
     /// <summary>
     /// Returns the index of the first owned companion matching both id and effect type, or -1 when
@@ -165,9 +176,21 @@ public class BulletScript : MonoBehaviour
         playerbody = player;
         this.nAttackDis = attackDis;
         this.nDirection = direction;
-        // Each OnInit queues a new DesObj, and nothing here cancels an earlier Invoke, so a bullet
-        // returned early can still be hidden later by an old timer.
+        // Each OnInit queues a new DesObj; the timers of an earlier shot end in OnDisable, when the
+        // bullet went back to the pool.
         Invoke("DesObj", 0.1f);
+        if (bullet != null)
+        {
+            Start();
+        }
+    }
+
+    void OnDisable()
+    {
+        foreach (string timer in new[] { "DesObj", "HideBullet", "Explode", "FireExplode", "IceDisappear", "ElectricBallDisappear" })
+        {
+            CancelInvoke(timer);
+        }
     }
 
     /// <summary>
@@ -191,6 +214,7 @@ public class BulletScript : MonoBehaviour
                 {
                     rigidbody.velocity = playerbody.right * playerbody.localScale.x * PlayerBoat.lossyScale.x * shootSpeed;
                     rigidbody.transform.rotation = playerbody.rotation;
+                    rigidbody.transform.localScale = new Vector3(1, 1, 1);
                     Debug.DrawRay(playerbody.position, playerbody.right * 100, Color.red);
                     //20150610 设计改： gravityScale
                     rigidbody.gravityScale = 0;
@@ -218,6 +242,7 @@ public class BulletScript : MonoBehaviour
                     dir.y = dir.y * -1;
                     rigidbody.velocity = dir;
                     rigidbody.transform.rotation = playerbody.rotation;
+                    rigidbody.transform.localScale = new Vector3(1, 1, 1);
                     Debug.DrawRay(playerbody.position, playerbody.right * 100, Color.red);
                     //20150610 设计改： gravityScale
                     rigidbody.gravityScale = 0;
@@ -484,10 +509,10 @@ public class BulletScript : MonoBehaviour
         {
             trBullet.SetActive(true);
             trBullet.transform.position = transform.position;
+            // Each effect is returned 0.5 s later, in the order they were shown.
+            shownEffects.Enqueue(trBullet);
+            Invoke("HideObj", 0.5f);
         }
-        // The effect is returned 0.5 s later through trBullet, which a later Get on this bullet
-        // replaces.
-        Invoke("HideObj", 0.5f);
         PoolBullet.Return(transform.gameObject);
     }
 
@@ -501,15 +526,15 @@ public class BulletScript : MonoBehaviour
         {
             trBullet.SetActive(true);
             trBullet.transform.position = transform.position;
+            shownEffects.Enqueue(trBullet);
+            Invoke("HideObj", 0.5f);
         }
-
-        Invoke("HideObj", 0.5f);
         PoolBullet.Return(transform.gameObject);
     }
 
     private void HideObj()
     {
-        PoolBullet.Return(trBullet);
+        PoolBullet.Return(shownEffects.Dequeue());
     }
 
     void FixedUpdate()

@@ -60,6 +60,9 @@ public class DivingScript : MonoBehaviour {
                 //为场景无PlayerBox和EnemyBox
                 if (PlayerBox == null || EnemyBox == null)
                 {
+                    // No push this time, but the penetration window and the cooldown run as usual.
+                    time = _penetrationcd;
+                    _currentTime = _movecd;
                     return;
                 }
 

@@ -15,9 +15,8 @@ public class Explode : MonoBehaviour
     {
         audSource = this.gameObject.GetComponent<AudioSource>();
     }
-	void Start () {
-        // Start runs once per object, so a reused explosion plays this sound only on its first
-        // use.
+	void OnEnable () {
+        // Runs each time the pool hands the explosion out, so every use plays the sound.
         Singleton<SoundManage>.Instance.playAudio(audSource, 10006.ToString(), (int)SoundType.audio, false);
 	}
     private void HideObj()

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
@@ -20,6 +21,7 @@ public class MedicScript : MonoBehaviour
     public Transform playerbody;//炮弹子物体 跟随旋转
     public GameObject prefabs;//治疗的物体
     private GameObject go;
+    private Queue<GameObject> shownEffects = new Queue<GameObject>();
     public AudioSource AuSource;//治疗广播的声音
 
     public bool IsEnemy
@@ -148,10 +150,11 @@ public class MedicScript : MonoBehaviour
                 go.transform.SetParent(transform, false);
                 go.transform.position = shotPos.position;
                 startArmMed();
+                // Returns the effect after 2s; each heal's effect waits its turn, so a cooldown
+                // under 2s returns every one.
+                shownEffects.Enqueue(go);
+                Invoke("DesObj", 2f);
             }
-            // Returns the effect after 2s. go is one field, so a cooldown under 2s overwrites it
-            // before it is returned.
-            Invoke("DesObj", 2f);
         }
         else if (weapon.hptype == 1)
         {
@@ -169,7 +172,7 @@ public class MedicScript : MonoBehaviour
 
     private void DesObj()
     {
-        PoolBullet.Return(go);
+        PoolBullet.Return(shownEffects.Dequeue());
     }
 
     // Update is called once per frame

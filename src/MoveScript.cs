@@ -77,6 +77,9 @@ public class MoveScript : MonoBehaviour {
                 //BOSS战有两个箱子
                 if (PlayerBox == null || EnemyBox == null)
                 {
+                    // No push this time, but the penetration window and the cooldown run as usual.
+                    time = _penetrationcd;
+                    _currentTime = _movecd;
                     return;
                 }
 

@@ -59,12 +59,12 @@ public class PlayerManage : MonoBehaviour {
             if (soldier.canFloat == 1)
             {
                 // These branches run only when moveDis is 0 or less, where OnInit added no mover,
-                // so GetComponent returns null.
-                if (soldier.moveDis <= 0 && soldier.canMoveInSea != 1)
+                // so only a mover the unit has is stopped.
+                if (soldier.moveDis <= 0 && soldier.canMoveInSea != 1 && GetComponent<MoveScript>() != null)
                 {
                     GetComponent<MoveScript>().stopMove();
                 }
-                if (soldier.moveDis <= 0 && soldier.canMoveInSea != 2)
+                if (soldier.moveDis <= 0 && soldier.canMoveInSea != 2 && GetComponent<DivingScript>() != null)
                 {
                     GetComponent<DivingScript>().stopMove();
                 }

@@ -144,6 +144,85 @@ public class UnitTests
     }
 
     [Fact]
+    public void WithNoChestToHeadForMoversTurnSolidAgainAndAFloatingBarrelStaysPut()
+    {
+        using (Game game = new Game())
+        {
+            Battle(game, 10001, 10005);
+            BoxCollider2D hopper = GameObject.Find("PlayerBoat/10001_1_900").GetComponent<BoxCollider2D>();
+            BoxCollider2D diver = GameObject.Find("PlayerBoat/10005_1_901").GetComponent<BoxCollider2D>();
+            // The other side is a boat with no chest (the scene's boat is a placeholder, which would
+            // make a blank one when asked).
+            Transform noChest = new GameObject("NoChest").transform;
+            hopper.GetComponent<MoveScript>().EnemyBoat = noChest;
+            diver.GetComponent<DivingScript>().EnemyBoat = noChest;
+            Wait(game, 4.1f);
+            game.Do("send PlayerBoat/10001_1_900/foot OnTriggerEnter2D Sea");
+            game.Do("send PlayerBoat/10005_1_901 OnTriggerEnter2D Sea");
+            Assert.True(hopper.isTrigger);
+            Wait(game, 1.2f); // its penetration time
+            Assert.False(hopper.isTrigger);
+            Wait(game, 5.1f); // the diver's cooldown after sinking, then its penetration time
+            Assert.False(diver.isTrigger);
+
+            game.Data.soldierCfg_1["9000_1"].canFloat = 1;
+            GameObject barrel = new GameObject("9000_1_0");
+            barrel.AddComponent<BoxCollider2D>();
+            barrel.AddComponent<PlayerManage>().OnInit(0, false);
+            game.Do("send 9000_1_0 OnTriggerEnter2D Sea");
+            Assert.DoesNotContain("Exception:", game.Screen);
+        }
+    }
+
+    [Fact]
+    public void PooledBulletsStartEachShotAfresh()
+    {
+        using (Game game = new Game())
+        {
+            Battle(game);
+            Transform mine = GameObject.Find(Mine + "/body").transform, theirs = GameObject.Find(Theirs + "/body").transform;
+            // The enemy's fire spell flies a second and hits; the player fires it again from the pool.
+            GameObject fire = PoolBullet.Get("huobaoshu_10008");
+            fire.GetComponent<BulletScript>().OnInit(true, theirs, 1, 1);
+            Wait(game, 1);
+            game.Do("send huobaoshu_10008(Clone) OnTriggerEnter2D " + Mine);
+            Assert.Same(fire, PoolBullet.Get("huobaoshu_10008"));
+            fire.GetComponent<BulletScript>().OnInit(false, mine, 1, 1);
+            float y = fire.transform.position.y, t = Time.fixedTime;
+            game.Frames(3);
+            // It climbs as the player's shots do, from the top of its arc: 2 × its speed 8.
+            Assert.InRange((fire.transform.position.y - y) / (Time.fixedTime - t), 15.9f, 16f);
+            Wait(game, 1.5f); // past the end of the first shot's life
+            Assert.True(fire.activeSelf);
+
+            // An ice arrow that hits twice within half a second gives back both of its effects.
+            GameObject ice = PoolBullet.Get("bingjian_10009");
+            for (int i = 0; i < 2; i++)
+            {
+                ice.GetComponent<BulletScript>().OnInit(false, mine, 1, 1);
+                game.Frames(1);
+                game.Do("send bingjian_10009(Clone) OnTriggerEnter2D " + Theirs);
+                Assert.Same(ice, PoolBullet.Get("bingjian_10009"));
+            }
+            Wait(game, 0.6f);
+            System.Collections.ArrayList effects = PoolBullet.dic["prefabs(Clone)"];
+            Assert.Equal(effects.Count, effects.Cast<GameObject>().Distinct().Count());
+            Assert.DoesNotContain(effects.Cast<GameObject>(), e => e.activeSelf);
+
+            // A crystal that rested on the sea flies again as a trigger.
+            GameObject crystal = PoolBullet.Get("jiejing_10006");
+            crystal.GetComponent<BulletScript>().OnInit(false, mine, 1, 1);
+            game.Frames(1);
+            game.Do("send jiejing_10006(Clone) OnTriggerEnter2D Sea");
+            Assert.False(crystal.GetComponent<BoxCollider2D>().isTrigger);
+            Wait(game, 1.7f); // its life ends in an explosion
+            Assert.Same(crystal, PoolBullet.Get("jiejing_10006"));
+            crystal.GetComponent<BulletScript>().OnInit(false, mine, 1, 1);
+            Assert.True(crystal.GetComponent<BoxCollider2D>().isTrigger);
+        }
+    }
+
+    [Fact]
     public void BoatsDriftTogetherStopAndBounceOffTheBorder()
     {
         using (Game game = new Game())

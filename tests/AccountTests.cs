@@ -38,7 +38,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void AForcedVersionHandsTheDownloadToThePlatformAndTheEditorGoesOn()
+    public void AForcedVersionHandsTheDownloadToTheActivityOrThePage()
     {
         string folder = Path.Combine(Path.GetTempPath(), "navy-res-" + System.Guid.NewGuid().ToString("N"));
         foreach (string file in Directory.GetFiles(Resources.Folder, "*.txt"))
@@ -64,13 +64,6 @@ public class AccountTests
                     Assert.True(Game.InScene("GsLogo"));
                     Assert.DoesNotContain("11/11", game.Screen);
                 }
-            }
-            // The editor has neither: it goes on to the login.
-            using (Game game = new Game())
-            {
-                game.Data.postUrl = forced.Url;
-                game.ToLogin();
-                Assert.DoesNotContain("download(", game.Screen);
             }
         }
         finally

@@ -175,6 +175,10 @@ public class MainPageTests
         using (Game game = new Game())
         {
             Main(game, "10");
+            game.Do("click UICanvas/btn_city"); // the ship list is drawn before the redeem
+            game.Do("click " + City + "btn_buyboat");
+            game.Until(() => game.Screen.Contains(City + "boatPanel/listPanel/listPanel_child1/name: "));
+            game.Do("click " + City + "btn_close");
             game.Do("click UICanvas/btn_system");
             const string form = "UICanvas/SystemSettings(Clone)/";
             SystemSettings settings = game.Find<SystemSettings>(form.TrimEnd('/'));
@@ -196,6 +200,15 @@ public class MainPageTests
             game.Do("click " + form + "btn_receive");
             game.Until(() => game.Screen.Contains("兑换码已使用"));
             Assert.Equal(3, game.Data.propArmData.Count);
+            // The redeemed ship is no longer for sale.
+            game.Do("click " + form + "btn_SettingClose");
+            int seen = game.Screen.Length;
+            game.Do("click UICanvas/btn_city");
+            game.Do("click " + City + "btn_buyboat");
+            game.Until(() => game.Screen.Substring(seen).Contains("boatPanel/listPanel/listPanel_child0/name: "));
+            game.Frames(5);
+            Transform boats = game.Find<CityPanelScript>(City.TrimEnd('/')).boatPanel.Find("listPanel");
+            Assert.Equal(new[] { "btn_200_1_3" }, boats.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.GetChild(2).name));
         }
     }
 

@@ -771,7 +771,7 @@ namespace GameServer
             a.Diamond += 200;
             var r = Obj("alist", Arr(alist), "gold", 50000, "diamond", 200);
             int boat = Rows("config_boat").Select(b => RI(b, "id")).FirstOrDefault(b => !a.Boats.Contains(b));
-            if (boat != 0) { a.Boats.Add(boat); r["boat"] = boat; } // none left to give: no boat
+            if (boat != 0) { a.Boats.Add(boat); a.ShopBoats.Remove(boat); r["boat"] = boat; } // none left to give: no boat
             return r;
         }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1–4 and 14: start-up and config update, login, create player, loading, logout.</summary>
+/// <summary>Start-up and config update, login, create player, loading, logout.</summary>
 public class AccountTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 23: the battle, live after a search and as practice from the main page.</summary>
+/// <summary>The battle, live after a search and as practice from the main page.</summary>
 public class BattleTests
 {
     static GsAttack Attack(Game game, int x, int y, string boats)

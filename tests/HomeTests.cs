@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 25: the girls of the home scene.</summary>
+/// <summary>The girls of the home scene.</summary>
 public class HomeTests
 {
     const string Grid = "UICanvas/Homeland/UIgrid/";

@@ -4,14 +4,14 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5–13: the main page and what it opens (log, recharge, flags, exchange, settings,
+/// <summary>The main page and what it opens (log, recharge, flags, exchange, settings,
 /// titles, ranking, city).</summary>
 public class MainPageTests
 {
     /// <summary>A new player on the main page; with noGuide the novice guide is out of the way.</summary>
-    static string Main(Game game, string job, bool noGuide = true)
+    static string Main(Game game, string prefix, bool noGuide = true)
     {
-        string nick = "mp" + job + System.Guid.NewGuid().ToString("N").Substring(0, 4);
+        string nick = "mp" + prefix + System.Guid.NewGuid().ToString("N").Substring(0, 4);
         game.ToMain(nick);
         if (noGuide) NoGuide(game);
         return nick;
@@ -31,7 +31,7 @@ public class MainPageTests
     static AudioSource Music() { return GameObject.Find("Main Camera").GetComponent<AudioSource>(); }
     static readonly Color Red = new Color(167 / 255f, 0f, 0f);
 
-    [Fact] // job 5
+    [Fact]
     public void MainPageShowsThePlayerTheDockedBoatAndTheButtonsOfTheGuideStep()
     {
         using (Game game = new Game())
@@ -49,7 +49,7 @@ public class MainPageTests
         }
     }
 
-    [Fact] // job 6
+    [Fact]
     public void AttackLogSlidesInWithTheLogsAndTheMaskSlidesItAway()
     {
         using (Game game = new Game())
@@ -70,7 +70,7 @@ public class MainPageTests
         }
     }
 
-    [Fact] // job 7
+    [Fact]
     public void RechargeListsThePacksLeavesThePaymentUnpaidAndTheCallbackRefreshesDiamonds()
     {
         using (Game game = new Game())
@@ -96,7 +96,7 @@ public class MainPageTests
 
     const string Flags = "UICanvas/SelectFlagPanel(Clone)/";
 
-    [Fact] // job 8
+    [Fact]
     public void FlagShopListsAFlagTypeAndBuysAFlagForTheFaceAndTheDockedBoat()
     {
         using (Game game = new Game())
@@ -148,7 +148,7 @@ public class MainPageTests
         }
     }
 
-    [Fact] // job 9
+    [Fact]
     public void ExchangeTrades100DiamondsFor100000GoldAndRefusesUnder100()
     {
         using (Game game = new Game())
@@ -169,7 +169,7 @@ public class MainPageTests
         }
     }
 
-    [Fact] // job 10
+    [Fact]
     public void SettingsSwitchMusicAndSoundAndRedeemTheCodeOnce()
     {
         using (Game game = new Game())
@@ -218,7 +218,7 @@ public class MainPageTests
         return game.Find<TitlePanel>("UICanvas/TitlePanel(Clone)").UIgrid.GetComponentsInChildren<TitleInfo>();
     }
 
-    [Fact] // job 11
+    [Fact]
     public void TitlesListTheNavyOrPirateBandsWithThePlayersTitleInRed()
     {
         using (Game game = new Game())
@@ -245,7 +245,7 @@ public class MainPageTests
         }
     }
 
-    [Fact] // job 12
+    [Fact]
     public void RankingShowsTheNavyAndPirateListsWithRankFontsTitlesAndTheOwnRowInRed()
     {
         using (Game game = new Game())
@@ -270,7 +270,7 @@ public class MainPageTests
 
     const string City = "UICanvas/CityPanel(Clone)/", Arms = City + "armPanel/listPanel/";
 
-    [Fact] // job 13
+    [Fact]
     public void CityListsSoldiersBuysOneRefreshesShowsADescriptionAndBuysAShip()
     {
         using (Game game = new Game())

@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 27–31: server calls, files, screenshot, rules, overlays.</summary>
+/// <summary>Server calls, files, screenshot, rules, overlays.</summary>
 public class PartsTests
 {
     [Fact]

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 15–18: the port's formations, barracks list, soldier info and placing by hand.</summary>
+/// <summary>The port's formations, barracks list, soldier info and placing by hand.</summary>
 public class PortTests
 {
     /// <summary>A new player, the guide out of the way, into the port; the id of its first soldier.</summary>
@@ -43,7 +43,6 @@ public class PortTests
         return Enumerable.Range(0, parent.childCount).Select(parent.GetChild).FirstOrDefault(c => c.name == name);
     }
 
-    // Job 15
     [Fact]
     public void PortShowsBothFormationsAndASaveReplacesTheLocalOne()
     {
@@ -111,7 +110,6 @@ public class PortTests
         }
     }
 
-    // Job 16
     [Fact]
     public void BarracksListPlacesASoldierByLongPressAndSaveMarksItUsed()
     {
@@ -168,7 +166,6 @@ public class PortTests
         }
     }
 
-    // Job 17
     [Fact]
     public void SoldierInfoAdvancesWithAnotherShieldOfTheSameLevel()
     {
@@ -239,7 +236,6 @@ public class PortTests
         }
     }
 
-    // Job 18
     [Fact]
     public void PlacingByHandDragsAimsSnapsAndDropsParts()
     {

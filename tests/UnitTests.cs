@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 24: the units in battle, through the engine callbacks the battle would get.</summary>
+/// <summary>The units in battle, through the engine callbacks the battle would get.</summary>
 public class UnitTests
 {
     static int crews;

@@ -3,7 +3,7 @@ using Assets.Scripts.Game.Framework;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 19–22 and 26: sea search, exploration rewards, camp box, message board, guide.
+/// <summary>Sea search, exploration rewards, camp box, message board, guide.
 /// The world map script that opens these parts is not in the project: they open as it would.</summary>
 public class WorldTests
 {
@@ -133,7 +133,7 @@ public class WorldTests
 
     static bool Shown(string path) { return GameObject.Find(path) != null; }
 
-    [Fact] // job 26
+    [Fact]
     public void NoviceGuideGoesOnByTappingWhatEachStepHighlightsToTheFinish()
     {
         using (Game game = new Game())

@@ -182,7 +182,7 @@ public class ArmInfo : GsUIForm {
 				table.Clear();
 				table.Add("ids", propInfo.id.ToString());
 				Singleton<GsGameNet>.Instance.GetGameData("eat", table);
-				Singleton<SoundManage>.Instance.playAudio(Source,"eat",2,false);
+				Singleton<SoundManage>.Instance.playAudio(Source,"eat",(int)SoundType.audio,false);
 			}
 			else
 			{
@@ -237,7 +237,7 @@ public class ArmInfo : GsUIForm {
 						Singleton<GsGameNet>.Instance.GetGameData("updateguide",tableUpdate);
 						Singleton<UIManager>.Instance.StartWaiting();
 					}
-					Singleton<SoundManage>.Instance.playAudio(Source,"ArmLevel",2,false);
+					Singleton<SoundManage>.Instance.playAudio(Source,"ArmLevel",(int)SoundType.audio,false);
 				}
 				else
 					Singleton<UIManager>.Instance.ShowMessage("金币不够！",0);

@@ -95,7 +95,7 @@ public class GsAttack : Singleton<GsAttack>
         {
             background.sprite = background_3;
             rain.SetActive(true);
-            Singleton<SoundManage>.Instance.playAudio(audRain, "rain", 1, true);
+            Singleton<SoundManage>.Instance.playAudio(audRain, "rain", (int)SoundType.music, true);
         }
         
         table = new Hashtable();
@@ -107,7 +107,7 @@ public class GsAttack : Singleton<GsAttack>
     }
 
     void Start () {
-        Singleton<SoundManage>.Instance.playAudio(cameraSource, "zhandou", 1, true);
+        Singleton<SoundManage>.Instance.playAudio(cameraSource, "zhandou", (int)SoundType.music, true);
         currentWarTime = warTime;
         Singleton<UIManager>.Instance.StartWaiting();
         // A non-empty offenBoatData means a live attack: the enemy is built from that JSON and the
@@ -537,7 +537,7 @@ public class GsAttack : Singleton<GsAttack>
             {
                 Win.gameObject.SetActive(true);
                 shengli = GameObject.Find("UICanvas/Win").GetComponent<AudioSource>();
-                Singleton<SoundManage>.Instance.playAudio(cameraSource, "shengli", 1, false);
+                Singleton<SoundManage>.Instance.playAudio(cameraSource, "shengli", (int)SoundType.music, false);
                 // nBoat 0 hides goLawful and plays the bonus count-up. nBoat 1 shows "-1" and any
                 // other value shows "+1".
                 if(Singleton<GsGameData>.Instance.nBoat == 0)
@@ -567,7 +567,7 @@ public class GsAttack : Singleton<GsAttack>
             {
                 Fail.gameObject.SetActive(true);
                 shibai = GameObject.Find("UICanvas/fail").GetComponent<AudioSource>();
-                Singleton<SoundManage>.Instance.playAudio(cameraSource, "shibai", 1, false);
+                Singleton<SoundManage>.Instance.playAudio(cameraSource, "shibai", (int)SoundType.music, false);
                 if (!Singleton<GsGameData>.Instance.IsNoviceGuide && Singleton<GsGameData>.Instance.nStep == 20)
                 {
                     Singleton<GuideManager>.Instance.StartGuide("UICanvas/fail/close", Singleton<GsGameData>.Instance.nStep);

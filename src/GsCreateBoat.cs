@@ -78,7 +78,7 @@ public class GsCreateBoat : Singleton<GsCreateBoat>
 
 	private void Start()
 	{
-		Singleton<SoundManage>.Instance.playAudio(cameraSource, "Seagull", 1, isLoop: true);
+		Singleton<SoundManage>.Instance.playAudio(cameraSource, "Seagull", (int)SoundType.music, isLoop: true);
 		_name.text = Singleton<GsGameData>.Instance.player.nickname;
 		_title.text = Config.Instance.getTitleByIntegral(Singleton<GsGameData>.Instance.player.integral);
 		_gold.text = Singleton<GsGameData>.Instance.player.gold.ToString();
@@ -395,7 +395,7 @@ public class GsCreateBoat : Singleton<GsCreateBoat>
 					Singleton<GsGameNet>.Instance.GetGameData("updateguide", hashtable);
 					Singleton<UIManager>.Instance.StartWaiting();
 				}
-				Singleton<SoundManage>.Instance.playAudio(eatSource, "eat", 2, false);
+				Singleton<SoundManage>.Instance.playAudio(eatSource, "eat", (int)SoundType.audio, false);
 			});
 		}
 		else

@@ -101,7 +101,7 @@ public class GsMainPage : SceneBehaviour
         _diamond.text = Singleton<GsGameData>.Instance.player.diamond.ToString();
         Config.Instance.GetFlagHp();
         LoadBoat();
-        Singleton<SoundManage>.Instance.playAudio(cameraSource, "backgroung", 1, true);
+        Singleton<SoundManage>.Instance.playAudio(cameraSource, "backgroung", (int)SoundType.music, true);
 
         //显示按钮
         ShowBtn();

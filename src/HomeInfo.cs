@@ -291,7 +291,7 @@ public class homeInfo : MonoBehaviour
     private void OnmeiziInfo(JsonData json)
     {
         Singleton<UIManager>.Instance.EndWaiting();
-        Singleton<SoundManage>.Instance.playAudio(cameraSource, "level", 1, false);
+        Singleton<SoundManage>.Instance.playAudio(cameraSource, "level", (int)SoundType.music, false);
         Assets.Scripts.Game.Framework.GirlInfo info = JsonUtility.FromJson<Assets.Scripts.Game.Framework.GirlInfo>(json.ToJson());
         if (info.id == id)
         {
@@ -405,7 +405,7 @@ public class homeInfo : MonoBehaviour
                 Singleton<UIManager>.Instance.ShowMessage("随机恢复" + json["list"].Count + "个小兵"+m+"点心情！",0);
             }
 
-            Singleton<SoundManage>.Instance.playAudio(cameraSource, "gold", 1, false);
+            Singleton<SoundManage>.Instance.playAudio(cameraSource, "gold", (int)SoundType.music, false);
         }
     }
 

@@ -166,7 +166,7 @@ public class MedicScript : MonoBehaviour
             sq.SetLoops(2, LoopType.Yoyo);
             startBoatMed();
             //播放声音
-            Singleton<SoundManage>.Instance.playAudio(AuSource, "TreatmentBoat", 2, false);
+            Singleton<SoundManage>.Instance.playAudio(AuSource, "TreatmentBoat", (int)SoundType.audio, false);
         }
     }
 

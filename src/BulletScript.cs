@@ -77,12 +77,12 @@ public class BulletScript : MonoBehaviour
                 damage = bullet.damage;
             }
             //元素成熟
-            damage = damage + (int)((float)damage * Singleton<GsGameData>.Instance.IntegAddattack);
+            damage = damage + (int)(damage * Singleton<GsGameData>.Instance.IntegAddattack);
             int pos1 = IsExist("mz1009", 9); //直线射击加速度
             if (pos1 >= 0)
             {
                 // Same fractional rule for speed: shootSpeed 10 with effectvalue 0.5 gives 15.
-                float dat = (float)((float)bullet.shootSpeed * Singleton<GsGameData>.Instance.girlList[pos1].effectvalue);
+                float dat = bullet.shootSpeed * Singleton<GsGameData>.Instance.girlList[pos1].effectvalue;
                 shootSpeed = bullet.shootSpeed + dat;
             }
             else

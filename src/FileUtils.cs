@@ -125,8 +125,7 @@ public class FileUtils : Singleton<FileUtils>{
             TextAsset catch_TXT;
             catch_TXT = new TextAsset();
             catch_TXT = (TextAsset)Resources.Load(name);
-            string info = catch_TXT.ToString();
-            return info;
+            return catch_TXT.ToString();
         }
         StreamReader sr = null;
         sr = t.OpenText();

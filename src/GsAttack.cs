@@ -248,7 +248,7 @@ public class GsAttack : Singleton<GsAttack>
 
     private void LoadPlayerBoat(TermInfo info)
     {
-        GameObject arm = Instantiate(Resources.Load("Prefabs/arms/arm_" + info.armid) as GameObject) as GameObject;
+        GameObject arm = Instantiate(Resources.Load("Prefabs/arms/arm_" + info.armid) as GameObject);
         arm.name = info.armid + "_" + info.level +"_"+info.code;
         arm.transform.SetParent(PlayerBoat, false);
         arm.transform.localPosition = new Vector3(info.x, info.y, 0);
@@ -300,7 +300,7 @@ public class GsAttack : Singleton<GsAttack>
 
     private void LoadEnemyBoat(TermInfo info)
     {
-        GameObject arm = Instantiate(Resources.Load("Prefabs/arms/arm_" + info.armid) as GameObject) as GameObject;
+        GameObject arm = Instantiate(Resources.Load("Prefabs/arms/arm_" + info.armid) as GameObject);
         arm.name = info.armid + "_" + info.level + "_" + info.code;
         arm.transform.SetParent(EnemyBoat, false);
         arm.transform.localPosition = new Vector3(info.x, info.y, 0);
@@ -414,7 +414,7 @@ public class GsAttack : Singleton<GsAttack>
         if(Input.GetKey(KeyCode.S))
         {
             GameObject exp = Resources.Load("Prefabs/SpecialEffects/baoxiangbaozha") as GameObject;
-            GameObject effect = Instantiate(exp) as GameObject;
+            GameObject effect = Instantiate(exp);
             effect.SetActive(true);
         }
         if (Input.GetKey(KeyCode.D))

@@ -66,7 +66,7 @@ public class GsLoading : SceneBehaviour
 		{
 			_nowprocess++;
 		}
-		progressBar.value = (float)_nowprocess / 100f;
+		progressBar.value = _nowprocess / 100f;
 		if (_nowprocess == 100)
 		{
 			async.allowSceneActivation = true;

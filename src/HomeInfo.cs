@@ -131,8 +131,7 @@ public class homeInfo : MonoBehaviour
     /// <returns></returns>
     private string Convert(float num)
     {
-        string attack = num * 100 + "%";
-        return attack;
+        return num * 100 + "%";
     }
     /// <summary>
     /// 培养

@@ -64,7 +64,7 @@ public class Homeland : Singleton<Homeland> {
     public void CreateHomeInfo(GirlInfo info) {
         // The card template stays in the scene and is cloned. Each clone is enabled after Init,
         // and named by its icon.
-        GameObject go = Instantiate(goHomeInfo.gameObject, goHomeInfo.transform.position, goHomeInfo.transform.rotation) as GameObject;
+        GameObject go = Instantiate(goHomeInfo.gameObject, goHomeInfo.transform.position, goHomeInfo.transform.rotation);
         if (go != null) {
             go.transform.SetParent(UIgrid.transform, false);
             go.GetComponent<homeInfo>().HomeInfoInit(info);

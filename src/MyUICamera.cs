@@ -11,7 +11,7 @@ public class MyUICamera : MonoBehaviour
         int DefaultWidth = 1920;
         int DefaultHeight = 1080;
         int height;
-        if ((Convert.ToSingle(Screen.height) / (float)Screen.width) > (Convert.ToSingle(DefaultHeight) / DefaultWidth))
+        if ((Convert.ToSingle(Screen.height) / Screen.width) > (Convert.ToSingle(DefaultHeight) / DefaultWidth))
         {
             // Example: on 1920x1440 this gives 1440, so aspect is multiplied by 1440/1080.
             height = Mathf.RoundToInt((float)DefaultWidth / Screen.width * Screen.height);
@@ -23,7 +23,7 @@ public class MyUICamera : MonoBehaviour
         Camera _camera = GetComponent<Camera>();
         // height stays 1080 for 16:9 or wider, giving a factor of 1 and leaving the aspect
         // unchanged.
-        float apt = Convert.ToSingle(height / 1080f);
+        float apt = height / 1080f;
         _camera.aspect *= apt;
         Debug.Log("分辨率:" + DefaultHeight + "  " + DefaultWidth);
     }

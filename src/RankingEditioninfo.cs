@@ -34,7 +34,7 @@ public class RankingEditioninfo : MonoBehaviour
         // on either, matched by nickname.
         if ((num % 2) == 0)
         {
-            if ((string)json["nickname"] == (string)Singleton<GsGameData>.Instance.player.nickname)
+            if ((string)json["nickname"] == Singleton<GsGameData>.Instance.player.nickname)
             {
                 goRed.SetActive(true);
             }
@@ -45,7 +45,7 @@ public class RankingEditioninfo : MonoBehaviour
         }
         else
         {
-            if ((string)json["nickname"] == (string)Singleton<GsGameData>.Instance.player.nickname)
+            if ((string)json["nickname"] == Singleton<GsGameData>.Instance.player.nickname)
             {
                 goRed.SetActive(true);
             }

@@ -28,7 +28,7 @@ public class RechargePanel : Singleton<RechargePanel>
     {
         // The template's position is overwritten by the grid once it is parented with
         // worldPositionStays false.
-        GameObject go = Instantiate(rechargeinfo.gameObject, rechargeinfo.transform.position, rechargeinfo.transform.rotation) as GameObject;
+        GameObject go = Instantiate(rechargeinfo.gameObject, rechargeinfo.transform.position, rechargeinfo.transform.rotation);
         if (go != null)
         {
             go.transform.SetParent(UIgrid.transform, false);

@@ -316,10 +316,9 @@ public class SearchPanel : GsUIForm
             // Instantiate receives null and throws.
             GameObject arm = Instantiate(Resources.Load("Prefabs/arms/Arm_" + term.armid)) as GameObject;
             go.Add(arm);
-            MonoBehaviour[] script = arm.GetComponents<MonoBehaviour>();
             // Every behaviour on the preview, children included, is turned off so the copy only
             // displays and never acts.
-            script = arm.GetComponentsInChildren<MonoBehaviour>();
+            MonoBehaviour[] script = arm.GetComponentsInChildren<MonoBehaviour>();
             foreach (MonoBehaviour item in script)
             {
                 item.enabled = false;

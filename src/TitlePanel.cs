@@ -69,7 +69,7 @@ public class TitlePanel :GsUIForm
     /// </summary>
     private void TitleInfo(int num)
     {
-        GameObject item = Instantiate(titleInfo.gameObject, titleInfo.transform.position, titleInfo.transform.rotation) as GameObject;
+        GameObject item = Instantiate(titleInfo.gameObject, titleInfo.transform.position, titleInfo.transform.rotation);
         if (item != null)
         {
             item.SetActive(true);

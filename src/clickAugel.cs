@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System;
 
 /// <summary>
 /// Tap on a placed unit to open the aim arrow, then confirm with OK to hand the unit back to
@@ -77,7 +76,7 @@ public class clickAugel : MonoBehaviour {
             float Hwidth = Screen.height;
             // The canvas is laid out for a 1080-pixel height, so screen pixels are scaled to
             // canvas units, e.g. on a 720-high screen 1080/720 = 1.5.
-            float Settingfac = Convert.ToSingle(1080f/ Hwidth);
+            float Settingfac = 1080f / Hwidth;
             Vector3 vec = Camera.main.WorldToScreenPoint(transform.position);
             arrow.GetComponent<RectTransform>().anchoredPosition = new Vector3(vec.x * Settingfac, vec.y * Settingfac, 0);
         }

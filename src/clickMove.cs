@@ -38,9 +38,6 @@ public class clickMove : MonoBehaviour {
 
     void setOffsetPos()
     {
-        float tmp_off_x = transform.localPosition.x;
-        float tmp_off_y = transform.localPosition.y;
-
         // Snaps to a 0.55 grid; Convert.ToInt32 rounds half to even, so 1.375/0.55 = 2.5 goes to 2
         // and gives 1.1.
         int tmp_loc_x = Convert.ToInt32(transform.localPosition.x / 0.55f);

@@ -68,8 +68,7 @@ public class sKVData
     {
         if (valueMap.ContainsKey(_key))
         {
-            sUnitValue _value = valueMap[_key];
-            return _value.ValueInt;
+            return valueMap[_key].ValueInt;
         }
         // A missing key reads as 0, the same as a stored 0.
         return 0;

@@ -36,7 +36,7 @@ public class BulletScript : MonoBehaviour
     private Vector3 currentAngle = Vector3.zero;
     public Transform PlayerBoat;
     public Transform EnemyBoat;
-    private GameObject trBullet;
+    private GameObject effect;
     private Queue<GameObject> shownEffects = new Queue<GameObject>();
     private int damage;
     private float shootSpeed;
@@ -55,10 +55,10 @@ public class BulletScript : MonoBehaviour
         // Unity calls Start once per object, so OnInit runs it again for each later shot of a
         // pooled bullet, whose side, shooter and range may differ; the pool key is the name, so the
         // config stays the same.
-        string[] shapName = gameObject.name.Split(new char[]{'_'});
-        string[] bulletId = shapName[1].Split(new char[]{'('});
-        var configId = int.Parse(bulletId[0]);
-        // A name with no '_' makes shapName[1] throw, and an id not in bulletCfg throws on lookup.
+        string[] nameParts = gameObject.name.Split(new char[]{'_'});
+        string[] idParts = nameParts[1].Split(new char[]{'('});
+        var configId = int.Parse(idParts[0]);
+        // A name with no '_' makes nameParts[1] throw, and an id not in bulletCfg throws on lookup.
         bullet = Singleton<GsGameData>.Instance.bulletCfg[configId];
         _colliderType = bullet.colliderType;
         // Only the player's bullets get the companion bonuses; enemy bullets use the raw config
@@ -82,8 +82,8 @@ public class BulletScript : MonoBehaviour
             if (pos1 >= 0)
             {
                 // Same fractional rule for speed: shootSpeed 10 with effectvalue 0.5 gives 15.
-                float dat = bullet.shootSpeed * Singleton<GsGameData>.Instance.girlList[pos1].effectvalue;
-                shootSpeed = bullet.shootSpeed + dat;
+                float speedBonus = bullet.shootSpeed * Singleton<GsGameData>.Instance.girlList[pos1].effectvalue;
+                shootSpeed = bullet.shootSpeed + speedBonus;
             }
             else
             {
@@ -474,12 +474,12 @@ public class BulletScript : MonoBehaviour
         Singleton<SoundManage>.Instance.playAudio(audSource, bullet.id.ToString(), (int)SoundType.audio, false);
         // The effect prefab is taken from the pool by its name, so prefabs must be set on the
         // bullet.
-        trBullet = PoolBullet.Get(prefabs.name);
-        if (trBullet != null)
+        effect = PoolBullet.Get(prefabs.name);
+        if (effect != null)
         {
-            trBullet.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
-            trBullet.gameObject.SetActive(true);
-            trBullet.transform.position = transform.position;
+            effect.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
+            effect.gameObject.SetActive(true);
+            effect.transform.position = transform.position;
         }
         PoolBullet.Return(transform.gameObject);
     }
@@ -489,12 +489,12 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void FireExplode()
     {
-        trBullet = PoolBullet.Get(prefabs.name);
-        if (trBullet != null)
+        effect = PoolBullet.Get(prefabs.name);
+        if (effect != null)
         {
-            trBullet.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
-            trBullet.gameObject.SetActive(true);
-            trBullet.transform.position = transform.position;
+            effect.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
+            effect.gameObject.SetActive(true);
+            effect.transform.position = transform.position;
         }
         PoolBullet.Return(transform.gameObject);
     }
@@ -504,13 +504,13 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void ElectricBallDisappear()
     {
-        trBullet = PoolBullet.Get(prefabs.name);
-        if (trBullet != null)
+        effect = PoolBullet.Get(prefabs.name);
+        if (effect != null)
         {
-            trBullet.SetActive(true);
-            trBullet.transform.position = transform.position;
+            effect.SetActive(true);
+            effect.transform.position = transform.position;
             // Each effect is returned 0.5 s later, in the order they were shown.
-            shownEffects.Enqueue(trBullet);
+            shownEffects.Enqueue(effect);
             Invoke("HideObj", 0.5f);
         }
         PoolBullet.Return(transform.gameObject);
@@ -521,12 +521,12 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void IceDisappear()
     {
-        trBullet = PoolBullet.Get(prefabs.name);
-        if (trBullet != null)
+        effect = PoolBullet.Get(prefabs.name);
+        if (effect != null)
         {
-            trBullet.SetActive(true);
-            trBullet.transform.position = transform.position;
-            shownEffects.Enqueue(trBullet);
+            effect.SetActive(true);
+            effect.transform.position = transform.position;
+            shownEffects.Enqueue(effect);
             Invoke("HideObj", 0.5f);
         }
         PoolBullet.Return(transform.gameObject);

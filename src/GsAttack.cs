@@ -47,7 +47,7 @@ public class GsAttack : Singleton<GsAttack>
     /// Counts loader coroutines that have finished. Start launches exactly two, and Update starts
     /// the fight when this reaches 2, then resets it to 0.
     /// </summary>
-    private int hasLoad = 0;
+    private int loadedCount = 0;
     private bool _isEnemy;
     private int _code;
     Hashtable table;
@@ -119,7 +119,7 @@ public class GsAttack : Singleton<GsAttack>
         }
         if (_IsActing)
         {
-            // Both loaders run side by side, one unit per frame. hasLoad tells Update when both
+            // Both loaders run side by side, one unit per frame. loadedCount tells Update when both
             // are done.
             StartCoroutine(LoadPlayerBoat(Singleton<GsGameData>.Instance.attackTerms));
             StartCoroutine(LoadEnemyBoat(Singleton<GsGameData>.Instance.offenBoatData));
@@ -144,7 +144,7 @@ public class GsAttack : Singleton<GsAttack>
             LoadPlayerBoat(info);
             yield return 0;
         }
-        hasLoad++;
+        loadedCount++;
     }
 
     /// <summary>
@@ -243,7 +243,7 @@ public class GsAttack : Singleton<GsAttack>
                 yield return null;
             }
         }
-        hasLoad++;
+        loadedCount++;
     }
 
     private void LoadPlayerBoat(TermInfo info)
@@ -354,7 +354,7 @@ public class GsAttack : Singleton<GsAttack>
             LoadEnemyBoat(info);
             yield return null;
         }
-        hasLoad++;
+        loadedCount++;
     }
 
     IEnumerator LoadPlayerBoatActing(List<TermInfo> termlist)
@@ -366,7 +366,7 @@ public class GsAttack : Singleton<GsAttack>
             LoadPlayerBoat(info);
             yield return null;
         }
-        hasLoad++;
+        loadedCount++;
     }
 
     // Update is called once per frame
@@ -374,13 +374,13 @@ public class GsAttack : Singleton<GsAttack>
     {
         // Runs once, after both loaders finish. It restores normal speed, hides the waiting
         // overlay and starts both boats moving.
-        if(hasLoad == 2)
+        if(loadedCount == 2)
         {
             Time.timeScale = 1;
            
             Singleton<UIManager>.Instance.EndWaiting();
             startWar = true;
-            hasLoad = 0;
+            loadedCount = 0;
             PlayerBoat.GetComponent<PlayerBoatMove>().Init();
             EnemyBoat.GetComponent<EnemyBoatMove>().Init();
         }

@@ -78,16 +78,16 @@ public class MedicScript : MonoBehaviour
         }
         else
         {
-            foreach (GameObject armoff in Singleton<GsAttack>.Instance.attackTerms.Values)
+            foreach (GameObject arm in Singleton<GsAttack>.Instance.attackTerms.Values)
             {
-                if (armoff != null)
+                if (arm != null)
                 {
-                    string[] strs = armoff.name.Split('_');
+                    string[] strs = arm.name.Split('_');
                     if (int.Parse(strs[0]) != 10000 && int.Parse(strs[0]) != 10012 && int.Parse(strs[0]) != 10013)
                     {
-                        if (Vector3.Distance(armoff.transform.position, transform.parent.parent.transform.position) <= weapon.attackDis)
+                        if (Vector3.Distance(arm.transform.position, transform.parent.parent.transform.position) <= weapon.attackDis)
                         {
-                            armoff.GetComponent<HealthScript>().beAddHp(weapon.propvalue);
+                            arm.GetComponent<HealthScript>().beAddHp(weapon.propvalue);
                         }
                     }
                 }
@@ -122,15 +122,15 @@ public class MedicScript : MonoBehaviour
         {
             for (int i = 0; i < Singleton<GsAttack>.Instance.attackBox.Count; i++)
             {
-                GameObject skillBox = Singleton<GsAttack>.Instance.attackBox[i];
-                if (skillBox != null)
+                GameObject box = Singleton<GsAttack>.Instance.attackBox[i];
+                if (box != null)
                 {
-                    string[] strs = skillBox.name.Split('_');
+                    string[] strs = box.name.Split('_');
                     if (int.Parse(strs[0]) == 10012 || int.Parse(strs[0]) == 10013)
                     {
-                        if (Vector3.Distance(skillBox.transform.position, transform.parent.parent.transform.position) <= weapon.attackDis)
+                        if (Vector3.Distance(box.transform.position, transform.parent.parent.transform.position) <= weapon.attackDis)
                         {
-                            skillBox.GetComponent<HealthScript>().beAddHp(weapon.propvalue);
+                            box.GetComponent<HealthScript>().beAddHp(weapon.propvalue);
                         }
                     }
                 }

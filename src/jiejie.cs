@@ -21,9 +21,9 @@ public class jiejie : MonoBehaviour {
     void Start()
     {
         // Same naming rule as BulletScript: the config id follows the first '_'.
-        string[] shapName = gameObject.name.Split(new char[] { '_' });
-        string[] bulletId = shapName[1].Split(new char[] { '(' });
-        var configId = int.Parse(bulletId[0]);
+        string[] nameParts = gameObject.name.Split(new char[] { '_' });
+        string[] idParts = nameParts[1].Split(new char[] { '(' });
+        var configId = int.Parse(idParts[0]);
         bullet = Singleton<GsGameData>.Instance.bulletCfg[configId];
         Invoke("deljiejie", bullet.leftTime);
         Singleton<SoundManage>.Instance.playAudio(audSource, bullet.id.ToString(), (int)SoundType.audio, false);

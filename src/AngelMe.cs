@@ -8,8 +8,8 @@ public class AngelMe : MonoBehaviour {
         if (Input.GetMouseButton(0))
         {
             // Holding the mouse aims, unless the press is over a Player-tagged collider.
-            Vector3 ppp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            Vector2 p = new Vector2(ppp.x, ppp.y);
+            Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector2 p = new Vector2(point.x, point.y);
             // A zero-direction ray only finds colliders at the point itself.
             RaycastHit2D hit = Physics2D.Raycast(p, Vector2.zero);
             if (hit.collider != null)

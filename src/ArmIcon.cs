@@ -9,20 +9,20 @@ public class ArmIcon : MonoBehaviour {
 	private Transform myParent;
 	private Image _icon;
 	private Transform _level;
-	private Text name;
+	private Text _name;
 	void Awake () {
 		myParent = this.transform;
 		_icon = myParent.Find("img/icon").GetComponent<Image>();
 		_level = myParent.Find ("level");
-		name = myParent.Find ("name").GetComponent<Text> ();
+		_name = myParent.Find ("name").GetComponent<Text> ();
 	}
 	
 	void Start () {
 	}
-	public void Init(int code, int level)
+	public void Init(int armid, int level)
 	{
-		_icon.sprite = Singleton<GsResourceManager>.Instance.IconArms ["pic_" + code];
-		name.text = Singleton<GsGameData>.Instance.soldierCfg_1 [code + "_" + level].name;
+		_icon.sprite = Singleton<GsResourceManager>.Instance.IconArms ["pic_" + armid];
+		_name.text = Singleton<GsGameData>.Instance.soldierCfg_1 [armid + "_" + level].name;
 		setLevel (level);
 	}
 	public void setLevel(int level)

@@ -122,12 +122,12 @@ public class CityPanelScript : GsUIForm
         StartCoroutine(startLoadArm((string)json["ids"]));
     }
 
-    IEnumerator startLoadArm(string json)
+    IEnumerator startLoadArm(string ids)
     {
         // RemoveEmptyEntries makes "" give no slots and makes "12,,7" give two. Each id must be a
         // key in soldierCfg_2, and there must be no more ids than listPanel has children.
         Transform listPanel = armPanel.Find("listPanel");
-        string[] str = json.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] str = ids.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < str.Length; i++)
         {
             SoldierInfo info = Singleton<GsGameData>.Instance.soldierCfg_2[int.Parse(str[i])];
@@ -167,7 +167,7 @@ public class CityPanelScript : GsUIForm
             Singleton<ToolCode>.Instance.StartGuide();
         }
 
-        StopCoroutine(startLoadArm(json));
+        StopCoroutine(startLoadArm(ids));
     }
 
     void OnArmInfo(GameObject go)
@@ -244,10 +244,10 @@ public class CityPanelScript : GsUIForm
         StartCoroutine(startLoadBoat((string)json["ids"]));
     }
 
-    IEnumerator startLoadBoat(string json)
+    IEnumerator startLoadBoat(string ids)
     {
         Transform listPanel = boatPanel.Find("listPanel");
-        string[] str = json.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] str = ids.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < str.Length; i++)
         {
             BoatInfo info = Singleton<GsGameData>.Instance.boatCfg[int.Parse(str[i])];
@@ -265,7 +265,7 @@ public class CityPanelScript : GsUIForm
             trans.gameObject.SetActive(true);
             yield return 0;
         }
-        StopCoroutine(startLoadBoat(json));
+        StopCoroutine(startLoadBoat(ids));
     }
 
     void OnClickRecruit(GameObject go)

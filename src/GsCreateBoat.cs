@@ -366,24 +366,24 @@ public class GsCreateBoat : Singleton<GsCreateBoat>
 			Singleton<UIManager>.Instance.ShowMessage("它们现在很开心，不用吃饭");
 			return;
 		}
-		int num = 0;
-		string text = string.Empty;
+		int totalPrice = 0;
+		string ids = string.Empty;
 		foreach (int key in buildObjList.Keys)
 		{
 			PropInfo propInfo = Singleton<GsGameData>.Instance.propArmData[key];
 			SoldierInfo soldierInfo = Singleton<GsGameData>.Instance.soldierCfg_1[propInfo.armid + "_" + propInfo.level];
 			// Cost is moodprice times the missing mood. For example, a price of 5 at mood 12 gives
 			// 5 × 8 = 40 gold.
-			num += soldierInfo.moodprice * (20 - propInfo.mood);
+			totalPrice += soldierInfo.moodprice * (20 - propInfo.mood);
 			// ids are sent as a list with a trailing comma, such as "3,7,".
-			text = text + key + ",";
+			ids = ids + key + ",";
 		}
-		if (Singleton<GsGameData>.Instance.player.gold >= num)
+		if (Singleton<GsGameData>.Instance.player.gold >= totalPrice)
 		{
-			Singleton<UIManager>.Instance.ShowMessageBox("加满全船小兵的开心值需要消耗" + num + "金币,是否喂饱它们?", delegate
+			Singleton<UIManager>.Instance.ShowMessageBox("加满全船小兵的开心值需要消耗" + totalPrice + "金币,是否喂饱它们?", delegate
 			{
 				table.Clear();
-				table.Add("ids", text);
+				table.Add("ids", ids);
 				Singleton<GsGameNet>.Instance.GetGameData("eat", table);
 				// During guide step 23 the step is also reported to the server, and a waiting
 				// overlay is shown.
@@ -434,8 +434,8 @@ public class GsCreateBoat : Singleton<GsCreateBoat>
 		_headimg.SetNativeSize();
 		// Assumes the flag item with code 0 is on the boat; if it is not, Find returns null and
 		// this line throws.
-		Transform transform = Boat.Find("10100_1_0");
-		transform.Find("flag/icon").GetComponent<SpriteRenderer>().sprite = Singleton<GsResourceManager>.Instance.IconFlags[Singleton<GsGameData>.Instance.player.face];
+		Transform flagArm = Boat.Find("10100_1_0");
+		flagArm.Find("flag/icon").GetComponent<SpriteRenderer>().sprite = Singleton<GsResourceManager>.Instance.IconFlags[Singleton<GsGameData>.Instance.player.face];
 	}
 
 	public void ReFlushUI()

@@ -22,7 +22,7 @@ public class GsGameNet : Singleton<GsGameNet>
     HttpWebRequest http;
     private WWWForm _form;
     private StringBuilder _strbuild; //网络参数
-    private StringBuilder _strBuilder;
+    private StringBuilder _postData;
     private List<string> _keylist; //key
     static string U_KEY = "YOUR_U_KEY";
     static string API_KEY = "YOUR_API_KEY";
@@ -48,7 +48,7 @@ public class GsGameNet : Singleton<GsGameNet>
     private void Awake()
     {
         _strbuild = new StringBuilder();
-        _strBuilder = new StringBuilder();
+        _postData = new StringBuilder();
         _keylist = new List<string>();
         _form = new WWWForm();
         table = new Hashtable();
@@ -744,13 +744,13 @@ public class GsGameNet : Singleton<GsGameNet>
             _strbuild.Append(head + "=" + table[head] + "&");
         }
         // The post data: the same fields, without the key.
-        _strBuilder.Remove(0, _strBuilder.Length).Append(_strbuild);
+        _postData.Remove(0, _postData.Length).Append(_strbuild);
         _strbuild.Append(API_KEY);
 
         string sign = MD5(_strbuild.ToString().Trim());
-        _strBuilder.Append("&sign=" + sign);
+        _postData.Append("&sign=" + sign);
 
-        OpenReadWithHttps(Singleton<GsGameData>.Instance.postUrl + action, _strBuilder.ToString(), "utf-8");
+        OpenReadWithHttps(Singleton<GsGameData>.Instance.postUrl + action, _postData.ToString(), "utf-8");
 
     }
 
@@ -973,7 +973,7 @@ public class GsGameNet : Singleton<GsGameNet>
         JsData.Clear();
         table.Clear();
         _strbuild = null;
-        _strBuilder = null;
+        _postData = null;
         _form = null;
     }
 

@@ -45,24 +45,24 @@ public class GsLoading : SceneBehaviour
 		{
 			return;
 		}
-		uint num;
+		uint target;
 		// Without activation, Unity progress stops at 0.9, so the bar is held at 80 until
 		// IsCanLoad is set.
 		if (async.progress < 0.9f)
 		{
-			num = (uint)(async.progress * 100f);
+			target = (uint)(async.progress * 100f);
 		}
 		else
 		{
-			num = 80u;
+			target = 80u;
 		}
 		if (Singleton<GsGameData>.Instance.IsCanLoad)
 		{
-			num = 100u;
+			target = 100u;
 		}
 		// The bar moves up by at most one point per frame, so it reaches 100 after at least 100
 		// frames even when loading is fast.
-		if (_nowprocess < num)
+		if (_nowprocess < target)
 		{
 			_nowprocess++;
 		}

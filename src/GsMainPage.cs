@@ -219,16 +219,16 @@ public class GsMainPage : SceneBehaviour
         // This relies on the name LoadBoat gives each arm, armid_level_code, built here from the
         // flag arm's own term (armid 10100), whatever its level and code.
         TermInfo flag = Singleton<GsGameData>.Instance.attackTerms.Find(term => term.armid == 10100);
-        Transform transform = Boat.Find(flag.armid + "_" + flag.level + "_" + flag.code);
+        Transform flagArm = Boat.Find(flag.armid + "_" + flag.level + "_" + flag.code);
         if (Singleton<GsGameData>.Instance.player.faceType == 1)
         {
-            transform.Find("flag").GetComponent<SpriteRenderer>().color = new Color(255, 255, 255);
+            flagArm.Find("flag").GetComponent<SpriteRenderer>().color = new Color(255, 255, 255);
         }
         else
         {
-            transform.Find("flag").GetComponent<SpriteRenderer>().color = new Color(0, 0, 0);
+            flagArm.Find("flag").GetComponent<SpriteRenderer>().color = new Color(0, 0, 0);
         }
-        transform.Find("flag/icon").GetComponent<SpriteRenderer>().sprite = Singleton<GsResourceManager>.Instance.IconFlags[Singleton<GsGameData>.Instance.player.face];
+        flagArm.Find("flag/icon").GetComponent<SpriteRenderer>().sprite = Singleton<GsResourceManager>.Instance.IconFlags[Singleton<GsGameData>.Instance.player.face];
     }
 
     //判断国家

@@ -15,7 +15,7 @@ public class homeInfo : MonoBehaviour
     public Button btnFoster, btnActivate, btnUseGirl, btnFoster1,btnEat;
     public Image head;
     public Text tExplain, tNOExplain, information, tLevel, maxnum, curnum;//维度值，妹子解锁条件
-    private bool IsLevel = true;
+    private bool IsCanFoster = true;
     private string id;
     private int price;
     private int upprice;
@@ -141,9 +141,9 @@ public class homeInfo : MonoBehaviour
         Debug.Log("点击了培养,妹子ID：" + id);
         // Hides any open level-up effect before a new attempt.
         OnUpLevelShow();
-        // IsLevel stays false from sending an upgrade until the reply, so a second request cannot
-        // be queued.
-        if (!IsLevel)
+        // IsCanFoster stays false from sending an upgrade until the reply, so a second request
+        // cannot be queued.
+        if (!IsCanFoster)
         {
             Singleton<UIManager>.Instance.ShowMessage("点击的太快了！！",0);
             return;
@@ -165,8 +165,8 @@ public class homeInfo : MonoBehaviour
                 return;
             }
         }
-        string Typeget = (uppriceType == 1 ? "金币" : "钻石");
-        Singleton<UIManager>.Instance.ShowMessageBox("是否消耗" + upprice + Typeget + "升至等级：" + (nlevel + 1),OnSureFoster);
+        string currencyName = (uppriceType == 1 ? "金币" : "钻石");
+        Singleton<UIManager>.Instance.ShowMessageBox("是否消耗" + upprice + currencyName + "升至等级：" + (nlevel + 1),OnSureFoster);
 
     }
     private void OnSureFoster(GameObject go)
@@ -202,7 +202,7 @@ public class homeInfo : MonoBehaviour
         table.Add("meiziid", id.ToString());
         Singleton<GsGameNet>.Instance.GetGameData("upgrademeizi", table);
         Singleton<UIManager>.Instance.StartWaiting();
-        IsLevel = false;//完成培养前，不让点击
+        IsCanFoster = false;//完成培养前，不让点击
 
         //新手引导
         if(!Singleton<GsGameData>.Instance.IsNoviceGuide)
@@ -229,7 +229,7 @@ public class homeInfo : MonoBehaviour
           Singleton<UIManager>.Instance.ShowMessageBox("追求人物需要消耗" + price + "元,追求成功后，赠送"+ givePric + "钻石", OnSureActivate);
     }
 
-    private void SendDateToAndroid()
+    private void SendDataToAndroid()
     {
         AndroidJavaClass jcls_UnityPlayerActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = jcls_UnityPlayerActivity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -249,7 +249,7 @@ public class homeInfo : MonoBehaviour
     /// <param name="go"></param>
     private void OnSureActivate(GameObject go)
     {
-        SendDateToAndroid();
+        SendDataToAndroid();
     }
 
     /// <summary>
@@ -323,7 +323,7 @@ public class homeInfo : MonoBehaviour
             }
         }
         // Unlocks fostering on every card, even when the reply was for another card.
-        IsLevel = true;//培养完成，可以点击培养按钮
+        IsCanFoster = true;//培养完成，可以点击培养按钮
     }
 
     /// <summary>
@@ -389,13 +389,13 @@ public class homeInfo : MonoBehaviour
             int m = 0;
             for (int i = 0; i < json["list"].Count; i++)
             {
-                Assets.Scripts.Game.Framework.PropInfo armList = JsonUtility.FromJson<Assets.Scripts.Game.Framework.PropInfo>(json["list"][i].ToJson());
+                Assets.Scripts.Game.Framework.PropInfo soldier = JsonUtility.FromJson<Assets.Scripts.Game.Framework.PropInfo>(json["list"][i].ToJson());
                 foreach (var s in Singleton<GsGameData>.Instance.propArmData.Values)
                 {
-                    if (armList.id==s.id)
+                    if (soldier.id==s.id)
                     {
-                        m = armList.mood-s.mood;
-                        s.mood = armList.mood;
+                        m = soldier.mood-s.mood;
+                        s.mood = soldier.mood;
                     }
                 }
             }

@@ -23,7 +23,7 @@ public class MessageBoard : MonoBehaviour {
     /// </summary>
     private float TimeCD = 30;
     private bool IsSendOut = true;
-    private JsonData date = new JsonData();
+    private JsonData messages = new JsonData();
 
     void Awake()
     {
@@ -152,13 +152,13 @@ public class MessageBoard : MonoBehaviour {
         input.text = string.Empty;
         Singleton<UIManager>.Instance.EndWaiting();
         gridClear(content);
-        date = json;
+        messages = json;
         Invoke("ShowInfo", 0.1f);
     }
 
     private void ShowInfo()
     {
-        InitInfo(date);
+        InitInfo(messages);
     }
 
 }

@@ -133,12 +133,12 @@ public class SystemSettings : GsUIForm
         {
             for (int i = 0; i < json["alist"].Count; i++)
             {
-                Assets.Scripts.Game.Framework.PropInfo armList = JsonUtility.FromJson<Assets.Scripts.Game.Framework.PropInfo>(json["alist"][i].ToJson());
+                Assets.Scripts.Game.Framework.PropInfo soldier = JsonUtility.FromJson<Assets.Scripts.Game.Framework.PropInfo>(json["alist"][i].ToJson());
                 // The soldier type comes from soldierCfg_1 keyed "armid_level", e.g. "3_2". A
                 // missing key throws and stops the rest of the rewards.
-                armList.type = Singleton<GsGameData>.Instance.soldierCfg_1[armList.armid + "_" + armList.level].soldierType;
+                soldier.type = Singleton<GsGameData>.Instance.soldierCfg_1[soldier.armid + "_" + soldier.level].soldierType;
                 // Dictionary.Add throws if this item id is already held.
-                Singleton<GsGameData>.Instance.propArmData.Add(armList.id, armList);
+                Singleton<GsGameData>.Instance.propArmData.Add(soldier.id, soldier);
             }
             Singleton<UIManager>.Instance.ShowMessage("获得" + json["alist"].Count + "小兵", 0);
         }

@@ -14,14 +14,13 @@ public class TitleInfo:MonoBehaviour
         title.text = info.nickname;
         number.text = info.dec.ToString();
         BG.SetActive(showUI);
-        // The row of the player's current title is tinted dark red (167,0,0); the local name
-        // "grey" does not match the colour.
+        // The row of the player's current title is tinted dark red (167,0,0).
         if (red)
         {
-            Color grey = new Color(167/255f, 0f, 0f);
-            title.color = grey;
-            number.color = grey;
-            maohao.color = grey;
+            Color darkRed = new Color(167/255f, 0f, 0f);
+            title.color = darkRed;
+            number.color = darkRed;
+            maohao.color = darkRed;
         }
     }
 }
@@ -53,11 +52,11 @@ public class TitlePanel :GsUIForm
         {
             if (type==1)
             {
-                if (Singleton<GsGameData>.Instance.integCfg[i].integral >= 0) TitleInfo(i);
+                if (Singleton<GsGameData>.Instance.integCfg[i].integral >= 0) AddTitleRow(i);
             }
             else
             {
-                if (Singleton<GsGameData>.Instance.integCfg[i].integral < 0) TitleInfo(i);
+                if (Singleton<GsGameData>.Instance.integCfg[i].integral < 0) AddTitleRow(i);
             }
         }
     }
@@ -67,14 +66,14 @@ public class TitlePanel :GsUIForm
     /// Clones the hidden template row. Even config indexes show a background, but indexes count the
     /// whole config, so the stripes can skip after filtering.
     /// </summary>
-    private void TitleInfo(int num)
+    private void AddTitleRow(int index)
     {
         GameObject item = Instantiate(titleInfo.gameObject, titleInfo.transform.position, titleInfo.transform.rotation);
         if (item != null)
         {
             item.SetActive(true);
             item.transform.SetParent(UIgrid.transform, false);
-            if (num%2==0)
+            if (index%2==0)
             {
                 showUI = true;
             }
@@ -82,13 +81,13 @@ public class TitlePanel :GsUIForm
             {
                 showUI = false;
             }
-            if (Singleton<GsGameData>.Instance.integCfg[num].id== Singleton<GsGameData>.Instance.IntegId)
+            if (Singleton<GsGameData>.Instance.integCfg[index].id== Singleton<GsGameData>.Instance.IntegId)
             {
-                item.GetComponent<TitleInfo>().InitInfo(Singleton<GsGameData>.Instance.integCfg[num], showUI, true);
+                item.GetComponent<TitleInfo>().InitInfo(Singleton<GsGameData>.Instance.integCfg[index], showUI, true);
             }
             else
             {
-                item.GetComponent<TitleInfo>().InitInfo(Singleton<GsGameData>.Instance.integCfg[num], showUI, false);
+                item.GetComponent<TitleInfo>().InitInfo(Singleton<GsGameData>.Instance.integCfg[index], showUI, false);
             }
         }
     }

@@ -73,10 +73,10 @@ public class clickAugel : MonoBehaviour {
             btn_OK.onClick.AddListener(OnOkClick);
             gameObject.AddComponent<AngelMe>();
 
-            float Hwidth = Screen.height;
+            float screenHeight = Screen.height;
             // The canvas is laid out for a 1080-pixel height, so screen pixels are scaled to
             // canvas units, e.g. on a 720-high screen 1080/720 = 1.5.
-            float Settingfac = 1080f / Hwidth;
+            float Settingfac = 1080f / screenHeight;
             Vector3 vec = Camera.main.WorldToScreenPoint(transform.position);
             arrow.GetComponent<RectTransform>().anchoredPosition = new Vector3(vec.x * Settingfac, vec.y * Settingfac, 0);
         }

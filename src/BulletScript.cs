@@ -36,7 +36,6 @@ public class BulletScript : MonoBehaviour
     private Vector3 currentAngle = Vector3.zero;
     public Transform PlayerBoat;
     public Transform EnemyBoat;
-    private GameObject effect;
     private Queue<GameObject> shownEffects = new Queue<GameObject>();
     private int damage;
     private float shootSpeed;
@@ -474,7 +473,7 @@ public class BulletScript : MonoBehaviour
         Singleton<SoundManage>.Instance.playAudio(audSource, bullet.id.ToString(), (int)SoundType.audio, false);
         // The effect prefab is taken from the pool by its name, so prefabs must be set on the
         // bullet.
-        effect = PoolBullet.Get(prefabs.name);
+        GameObject effect = PoolBullet.Get(prefabs.name);
         if (effect != null)
         {
             effect.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
@@ -489,7 +488,7 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void FireExplode()
     {
-        effect = PoolBullet.Get(prefabs.name);
+        GameObject effect = PoolBullet.Get(prefabs.name);
         if (effect != null)
         {
             effect.gameObject.GetComponent<Explode>().ExplodeInit(damage, bullet, this._isEnemy);
@@ -504,7 +503,7 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void ElectricBallDisappear()
     {
-        effect = PoolBullet.Get(prefabs.name);
+        GameObject effect = PoolBullet.Get(prefabs.name);
         if (effect != null)
         {
             effect.SetActive(true);
@@ -521,7 +520,7 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void IceDisappear()
     {
-        effect = PoolBullet.Get(prefabs.name);
+        GameObject effect = PoolBullet.Get(prefabs.name);
         if (effect != null)
         {
             effect.SetActive(true);

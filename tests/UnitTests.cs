@@ -82,6 +82,7 @@ public class UnitTests
             game.Do("send huobaoshu_10008(Clone) OnTriggerEnter2D " + Mine);
             Assert.False(fire.activeSelf);
             GameObject blast = GameObject.Find("baozha(Clone)");
+            Assert.True(blast.GetComponent<AudioSource>().isPlaying); // OnEnable ran after Awake
             game.Do("send baozha(Clone) OnTriggerEnter2D " + Mine);
             Wait(game, 0.7f);
             Assert.False(blast.activeSelf);

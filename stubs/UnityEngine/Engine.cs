@@ -72,7 +72,8 @@ namespace UnityEngine
         }
 
         /// <summary>Brings each behaviour under go in line with its object's state: Awake and
-        /// OnEnable when it comes alive (active in the scene, not building), OnDisable when it stops.</summary>
+        /// OnEnable when it comes alive (active in the scene, not building), OnDisable when it stops.
+        /// A behaviour still inside its Awake gets OnEnable from the outer call, once Awake returns.</summary>
         internal static void Reconcile(GameObject go)
         {
             if (Building || suspended > 0 || Object.IsNull(go)) return;
@@ -81,8 +82,8 @@ namespace UnityEngine
                 {
                     if (mb.destroyed || mb.go != g) continue;
                     bool running = !g.destroyed && g.activeInHierarchy && !g.IsAsset;
-                    if (running && !mb.awoken) { mb.awoken = true; CallMessage(mb, "Awake"); running = !g.destroyed && g.activeInHierarchy && !g.IsAsset; }
-                    if (running && mb.enabled && !mb.enabledCalled && !mb.destroyed) { mb.enabledCalled = true; CallMessage(mb, "OnEnable"); }
+                    if (running && !mb.awoken) { mb.awoken = mb.awaking = true; CallMessage(mb, "Awake"); mb.awaking = false; running = !g.destroyed && g.activeInHierarchy && !g.IsAsset; }
+                    if (running && mb.enabled && !mb.enabledCalled && !mb.destroyed && !mb.awaking) { mb.enabledCalled = true; CallMessage(mb, "OnEnable"); }
                     else if ((!running || !mb.enabled) && mb.enabledCalled) { mb.enabledCalled = false; CallMessage(mb, "OnDisable"); }
                     if (!running) StopCoroutines(mb, c => true);
                 }

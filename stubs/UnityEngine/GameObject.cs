@@ -144,7 +144,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         // Lifecycle state kept by Engine.
-        internal bool awoken, enabledCalled, started;
+        internal bool awoken, awaking, enabledCalled, started;
 
         public static void print(object message) => Debug.Log(message);
 

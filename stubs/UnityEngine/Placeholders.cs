@@ -199,7 +199,7 @@ namespace UnityEngine
                     : (Component)c.ShallowCopy();
                 copy.go = g;
                 if (copy is Behaviour b) b.isEnabled = ((Behaviour)c).isEnabled;
-                if (copy is MonoBehaviour mb) { mb.awoken = mb.enabledCalled = mb.started = false; Engine.behaviours.Add(mb); }
+                if (copy is MonoBehaviour mb) { mb.awoken = mb.awaking = mb.enabledCalled = mb.started = false; Engine.behaviours.Add(mb); }
                 g.components.Add(copy);
                 map[c] = copy;
                 pairs.Add((c, copy));

@@ -503,22 +503,22 @@ public class BulletScript : MonoBehaviour
     /// </summary>
     void ElectricBallDisappear()
     {
-        GameObject effect = PoolBullet.Get(prefabs.name);
-        if (effect != null)
-        {
-            effect.SetActive(true);
-            effect.transform.position = transform.position;
-            // Each effect is returned 0.5 s later, in the order they were shown.
-            shownEffects.Enqueue(effect);
-            Invoke("HideObj", 0.5f);
-        }
-        PoolBullet.Return(transform.gameObject);
+        ShowEffectBriefly();
     }
 
     /// <summary>
     /// 冰冻箭消失
     /// </summary>
     void IceDisappear()
+    {
+        ShowEffectBriefly();
+    }
+
+    /// <summary>
+    /// Shows the pooled effect where the bullet ends and returns the bullet; each effect is
+    /// returned 0.5 s later, in the order they were shown.
+    /// </summary>
+    private void ShowEffectBriefly()
     {
         GameObject effect = PoolBullet.Get(prefabs.name);
         if (effect != null)
